@@ -10,6 +10,7 @@ using System.Diagnostics;
 using System.Text;
 using System.Globalization;
 using AlriNo.Dialogs;
+using ToastNotifications;
 
 namespace AlriNo
 {
@@ -115,6 +116,17 @@ namespace AlriNo
             {
                 SetDLLDirectory();
                 base.OnStartup(e);
+
+                NotificationActivator.RegisterComType(typeof(NotificationActivator), OnNotificationActivatedByCom);
+                // A normal launch re-registers the COM server with this executable's path,
+                // replacing any earlier registration, so a notification click starts this file
+                // with -Embedding.
+                if (!IsActivatedByCom())
+                {
+                    string location = System.Reflection.Assembly.GetExecutingAssembly().Location;
+                    NotificationHelper.UnregisterComServer(typeof(NotificationActivator));
+                    NotificationHelper.RegisterComServer(typeof(NotificationActivator), location, null);
+                }
             }
             catch (Exception ex)
             {
@@ -124,6 +136,14 @@ namespace AlriNo
 
         protected override void OnExit(ExitEventArgs e)
         {
+            try
+            {
+                NotificationActivator.UnregisterComType();
+            }
+            catch(Exception ex)
+            {
+                AppHelper.LogAppend(ex);
+            }
             base.OnExit(e);
         }
 
@@ -253,6 +273,8 @@ namespace AlriNo
                 bool bJackFlag = false;
                 bool closeFlag = false;
                 bool testFlag = false;
+                bool bOpenNxPageAsStartupPage = false;
+                bool bUseDoGui = false;
                 uint jackDevices = 0;
                 int iJackIndex = -1;
                 string jackEndpointIdString = "";
@@ -261,16 +283,17 @@ namespace AlriNo
                 {
                     switch (e.Args[i].ToUpper())
                     {
-                        // Listed so that it does not reach the default branch, which would treat
-                        // it as a jack endpoint ID.
                         case "/STARTNXPAGE":
-                            // do nothing
+                            bOpenNxPageAsStartupPage = true;
                             break;
                         case "/MINIMIZED":
                             bMinimizedArgFlag = true;
                             break;
-                        case "/JACK":
                         case "/JACKDO":
+                            bUseDoGui = true;
+                            bJackFlag = true;
+                            break;
+                        case "/JACK":
                             bJackFlag = true;
                             break;
                         case "/CLOSE":
@@ -445,7 +468,7 @@ namespace AlriNo
                     {
                         if (closeFlag == false)
                         {
-                            mainWindow = GetJackWindow(iJackIndex, jackDevices, projType, jackEndpointIdString);
+                            mainWindow = GetJackWindow(iJackIndex, jackDevices, projType, jackEndpointIdString, bUseDoGui);
                         }
                     }
                     else if ((testFlag == false) && (m_AppIsAlreadyRunning == false))
@@ -467,10 +490,16 @@ namespace AlriNo
                         {
                             Environment.Exit(0);
                         }
+                        else if (ProjectType.ProjectType_Default == projType)
+                        {
+                            mainWindow = new MainWindow();
+                            ((MainWindow)mainWindow).SetNxPageAsStartupPage = bOpenNxPageAsStartupPage;
+                        }
                     }
                 }
 
-                // Only jack mode produces a window. Every other path ends in Shutdown or Exit.
+                // Jack mode and the default project's main mode produce a window. Every other
+                // path ends in Shutdown or Exit.
                 if (mainWindow != null)
                 {
                     // Later instances locate this window by this title, both to focus it and to
@@ -525,7 +554,7 @@ namespace AlriNo
         /// Returns null on error, for an unlisted project type, or when the dialog is suppressed
         /// and an input type is already set. Any null leads to Shutdown.
         /// </summary>
-        private Window GetJackWindow(int jackIndex, uint jackDevices, ProjectType projType, string jackEndpointIdString)
+        private Window GetJackWindow(int jackIndex, uint jackDevices, ProjectType projType, string jackEndpointIdString, bool bUseDOGUI)
         {
             Window jack = null;
             try
@@ -538,7 +567,7 @@ namespace AlriNo
 
                 // A window is created when the input type is None or the dialog is not suppressed.
                 // Otherwise the jack settings are reapplied silently.
-                if (!(AudioInputType.AudioInputType_None == inputType || !suppressDialog))
+                if (!(AudioInputType.NoDevice == inputType || !suppressDialog))
                 {
                     // For non-capture input types, SmoothingMode is 1 only around the AudioInput
                     // write and is reset to 0 afterwards.
@@ -559,13 +588,20 @@ namespace AlriNo
                 }
                 else
                 {
+                    if (jackEndpointIdString.Length > 0)
+                    {
+                        APIConnector.SetChunk(ChunkValueType.JackEndpointIDString, jackEndpointIdString);
+                    }
                     switch (projType)
                     {
                         case ProjectType.ProjectType_TorritixOptimizer:
-                            jack = new JackWindowDO(jackIndex, jackDevices, jackEndpointIdString);
+                            jack = new JackWindowDO(jackIndex, jackDevices);
                             break;
                         case ProjectType.ProjectType_NextGen:
-                            jack = new JackWindowNG(jackIndex, jackDevices, jackEndpointIdString);
+                            jack = new JackWindow(jackIndex, jackDevices);
+                            break;
+                        case ProjectType.ProjectType_Default:
+                            jack = bUseDOGUI ? (Window)new JackWindowDO(jackIndex, jackDevices) : new JackWindow(jackIndex, jackDevices);
                             break;
                     }
                 }

@@ -615,9 +615,8 @@ namespace AlriNo
                         break;
 
                     default:
-                        // This range test depends on the enum order, with the Large member
-                        // declared first. Reordering that enum would change which inputs map here.
-                        if (audioInput >= AudioInputType.AudioePM3Large && audioInput <= AudioInputType.AudioePM3Small)
+                        // Vendor outputs take the input values of their output-mode indices.
+                        if (audioInput >= (AudioInputType)APIConnector.TorritixDeviceName.TORRITIX_DEVICE_START_INDEX && audioInput <= (AudioInputType)APIConnector.TorritixDeviceName.TORRITIX_DEVICE_END_INDEX)
                         {
                             deviceType = MaxxAudioDeviceType.AudioDevice_TorritixSpkrs;
                         }
@@ -839,7 +838,7 @@ namespace AlriNo
         /// <summary>
         /// Gets the value indecated the app is for a specific customer or not.
         /// </summary>
-        public static bool IsWELTABEXApp { get { return ValueToBool(GetValue(APIValueType.AppIsWELTABEX)); } }
+        public static bool IsJJPApp { get { return ValueToBool(GetValue(APIValueType.AppIsJJP)); } }
 
         /// <summary>
         /// Gets is Capture Device Available according CaptureDeviceStateType object.
@@ -887,7 +886,7 @@ namespace AlriNo
         {
             bool bResult = false;
 
-            if (state == CaptureDeviceStateType.AVAILABLE
+            if (state == CaptureDeviceStateType.eDefaultDeviceAvailable
                 || (!bDefaultOnly && state == CaptureDeviceStateType.eDefaultDeviceNotSupported))
             {
                 bResult = true;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Serialization;
-using TaskbarIntegration;
 
 namespace AlriNo
 {
@@ -253,9 +252,9 @@ namespace AlriNo
                     break;
 
                 default:
-                    // Every input type in the inclusive TorritixSpkrs range maps to one device
+                    // Every input type in the inclusive vendor output range maps to one device
                     // type. Anything else not listed falls back to speakers.
-                    if (audioInput >= AudioInputType.TorritixSpkrs && audioInput <= AudioInputType.TorritixSpkrs_Max)
+                    if (audioInput >= (AudioInputType)APIConnector.TorritixDeviceName.TORRITIX_DEVICE_START_INDEX && audioInput <= (AudioInputType)APIConnector.TorritixDeviceName.TORRITIX_DEVICE_END_INDEX)
                         deviceType = MaxxAudioDeviceType.AudioDevice_TorritixSpkrs;
                     else
                         deviceType = MaxxAudioDeviceType.AudioDevice_Speakers;
@@ -451,13 +450,13 @@ namespace AlriNo
                         break;
 
                     case MaxxAudioDeviceType.AudioDevice_TorritixSpkrs:
-                        // Index is the device's offset from TorritixSpkrs plus
+                        // Index is the device's offset from the first vendor output plus
                         // ExternalSpeakerCount. ExternalSpeakerCount is only updated when
                         // LoadComboBox runs for external speakers, and it keeps its last value
                         // otherwise. For example, with three defaults and two user presets the
                         // count is 5, so the second device (offset 1) maps to 6.
                         if (RegProperties.AudioLastTorritixSpeakersPreset < (int)APIConnector.GetTorritixOutputDevice().Count)
-                            index = inputType - AlriNo.AudioInputType.TorritixSpkrs + AudioPresets.ExternalSpeakerCount;
+                            index = inputType - (AudioInputType)APIConnector.TorritixDeviceName.TORRITIX_DEVICE_START_INDEX + AudioPresets.ExternalSpeakerCount;
                         break;
 
                     case MaxxAudioDeviceType.AudioDevice_Headset:

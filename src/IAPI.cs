@@ -359,6 +359,25 @@ namespace AlriNo
         TEST,
     }
     
+    /// <summary>
+    /// Each member is a single bit from 0x1 to 0x200, so values can be combined into a mask, for
+    /// example DTHeadset | DTHeadphone = 0x14. The enum has no [Flags] attribute, so ToString on a
+    /// combination prints the number rather than the member names.
+    /// </summary>
+    public enum JackSenseDeviceType
+    {
+        DTMinIn = 0x00000001,
+        DTLineIn = 0x00000002,
+        DTHeadset = 0x00000004,
+        DTTorritixSpeakers = 0x00000008,
+        DTHeadphone = 0x00000010,
+        DTExternalSpeakers = 0x00000020,
+        DTSurroundSpeakersRear = 0x00000040,
+        DTSurroundSpeakersLFE = 0x00000080,
+        DTSurroundSpeakersSide = 0x00000100,
+        DTLineOut = 0x00000200,
+    }
+
     public enum AudioInputType
     {
         /// <summary>
@@ -427,6 +446,7 @@ namespace AlriNo
         TorritixSB521A = 104, //  "SB521A_Speakers",
         TorritixMozart = 105, //  "IKE_Speakers",
         TorritixLizzo = 106, //  "LIZZO_Speakers"
+        NoDevice = -1, // nothing plugged into the jack
     }
 
     //************ ENUMS THAT ARE NEW IN THIS CLASS

@@ -1,6 +1,5 @@
 namespace AlriNo {
     using Microsoft.Win32;
-    using AlriNo.Properties;
     
     using System;
     using System.ComponentModel;

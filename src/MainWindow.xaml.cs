@@ -9,7 +9,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using System.Resources;
 using System.Windows.Markup;
-using Torritix.WavesMaxx;
 using AlriNo.Dialogs;
 using System.ComponentModel;
 
@@ -426,7 +425,7 @@ namespace AlriNo
                 // Initialize is skipped when APIConnector is already initialized.
                 if (!APIConnector.IsInitialized)
                 {
-                    APIConnector.Initialize();
+                    APIConnector.Initialize(true);
                 }
            
                 AppHelper.MAConfig.Load();

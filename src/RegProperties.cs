@@ -2,17 +2,9 @@ using System;
 using System.Windows;
 using Microsoft.Win32;
 
-using AlriNo.Common;
-
 namespace AlriNo
 {
-    using AlriNo.Common;
     using static AppHelper;
-    using static GraphicEffects;
-    using static AlriNo.Common.Languages;
-    using static AlriNo.Less;
-    using static AlriNo.XmlSharp;
-    using static Logger;
 
     /// <summary>
     /// Static wrapper over one registry key per hive. Every setter writes a string value and every

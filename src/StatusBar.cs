@@ -7,13 +7,7 @@ using System.Windows.Controls;
 
 namespace AlriNo
 {
-    using AlriNo.Common;
     using static AppHelper;
-    using static GraphicEffects;
-    using static AlriNo.Common.Languages;
-    using static AlriNo.Less;
-    using static AlriNo.XmlSharp;
-    using static Logger;
 
     /// <summary>
     /// Picks the status-bar message from a map of active conditions; the last active entry wins.

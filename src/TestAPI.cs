@@ -9,7 +9,7 @@ using System.Windows.Threading;
 
 namespace AlriNo
 {
-    using static AlriNo.MediaRecorder;
+    using AlriNo.MediaRecorder;
 
     /// <summary>
     /// Simulated API that keeps parameter values in memory and fabricates meter data and recording

@@ -201,7 +201,8 @@ namespace AlriNo
 		NoCamera,
 		CameraInUse,
 		CameraAvailable,
-		CameraDisconnected
+		CameraDisconnected,
+		PreviewStatusTypeNone = -1
 	}
 
 	/// <summary>
@@ -243,7 +244,8 @@ namespace AlriNo
 	{
 		ProjectType_Default,
 		ProjectType_TorritixOptimizer,
-		ProjectType_NextGen
+		ProjectType_NextGen,
+		ProjectType_Undefined = -1
 	}
 
 	public enum RecorderCommand

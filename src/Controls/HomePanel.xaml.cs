@@ -259,10 +259,10 @@ namespace AlriNo.Controls
         {
             try
             {
-                // The value is cast to int, so it must come back boxed as an int. Zero shows the
-                // Waves NX section; any other value shows the dimension section.
+                // The value comes back as a double. Zero shows the Waves NX section; any other
+                // value shows the dimension section.
                 object val = APIConnector.GetValue(APIValueType.NXDimensionState);
-                if ((int) val == 0)
+                if ((int)(double) val == 0)
                 {
                     spDimension.Visibility = Visibility.Collapsed;
                     spWavesNX.Visibility = Visibility.Visible;

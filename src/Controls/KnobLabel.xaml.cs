@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using AlriNo.Common;
 
 namespace AlriNo.Controls
 {

@@ -1,5 +1,3 @@
-using AlriNo.AppSet;
-using AlriNo.Common;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -2,7 +2,6 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Input;
-using AlriNo.Common;
 using System;
 using System.Windows.Threading;
 

@@ -6,9 +6,6 @@ using System.Windows.Controls;
 using AlriNo.MediaRecorder;
 using System.Windows.Threading;
 using System.Windows;
-using AlriNo.Common;
-using WavesBuddyLib.Proxy;
-using WavesBuddyLib.Constants;
 
 namespace AlriNo.Controls
 {
@@ -75,8 +72,8 @@ namespace AlriNo.Controls
                 {
                     m_Resolution = value;
                     AppHelper.SetResolution(pnlCont, value, true);
-                    AppHelper.SetResolution(pnlVideo, value, resizeText: false);
-                    AppHelper.SetResolution(pnlVideoOn, value, resizeText: false);
+                    AppHelper.SetResolution(pnlVideo, value, applyToReference: false);
+                    AppHelper.SetResolution(pnlVideoOn, value, applyToReference: false);
 
                     cmdVideo.Padding = new Thickness(cmdVideo.Padding.Left * value, cmdVideo.Padding.Top * value,
                                                         cmdVideo.Padding.Right * value, cmdVideo.Padding.Bottom * value);
@@ -535,7 +532,7 @@ namespace AlriNo.Controls
                                 // PreviewStatus value is 2. Any other value shows the current
                                 // playback file name instead. Nothing is shown while a recording
                                 // is running.
-                                if ((int)APIConnector.GetValue(WavesBuddyLib.Types.APIValueType.PreviewStatus) == 2)
+                                if ((int)APIConnector.GetValue(APIValueType.PreviewStatus) == 2)
                                     sText = m_StatusTexts[StatusText.NoCamera];
                                 else
                                     SetPlaybackStatusText(m_MediaRecorder.PlayerFile);

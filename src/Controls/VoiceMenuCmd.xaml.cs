@@ -6,7 +6,7 @@ namespace AlriNo.Controls
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
     using System.Windows.Threading;
-    using VoiceBeam;
+    using static VoiceBeam;
 
     public partial class VoiceMenuCmd : UserControl, IWavesMenuCmd, IWavesMeter, IWavesControl, IWavesControlAPIValue
     {

@@ -52,9 +52,7 @@ namespace AlriNo.Controls
 
         private VoiceInputType m_VoiceInput = VoiceInputType.None;
 
-        private MaxxSenseState m_MaxxSenseState = MaxxSenseState.Normal;
-
-        public delegate void GotoHomeDelegate();
+        private MaxxSenseState m_MaxxSenseState = MaxxSenseState.None;
 
         public event GotoHomeDelegate GotoHome;
 

@@ -1,8 +1,6 @@
 using System.Diagnostics;
 using System.Windows.Controls;
 using System.Windows;
-using AlriNo.AppSet;
-using AlriNo.Common;
 
 namespace AlriNo.Controls
 {

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using AlriNo.Utilities;
 using System;
 using System.Windows;
 using System.Windows.Threading;

@@ -1,6 +1,5 @@
 using System;
 using Windows.Data.Xml.Dom;
-using Windows.Foundation;
 using Windows.UI.Notifications;
 
 namespace ToastNotifications
