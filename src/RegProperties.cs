@@ -180,7 +180,7 @@ namespace AlriNo
                 }
                 // value.ToString() is what gets stored, so only types whose text form parses back
                 // through the getters are useful here.
-                regkey.SetValue(key, value, RegistryValueKind.String);
+                regkey.SetValue(key, value.ToString(), RegistryValueKind.String);
             }
         }
         public static object GetRegValue(string key, RegistryKeyType type = RegistryKeyType.CurrentUser)
