@@ -11,6 +11,14 @@ namespace AlriNo
     public class AudioPresets
     {
         /// <summary>
+        /// Positions of the Small, Medium and Large system presets, which LoadComboBox adds first
+        /// and in this order.
+        /// </summary>
+        public const int Small = 0;
+        public const int Medium = 1;
+        public const int Large = 2;
+
+        /// <summary>
         /// Item count of the external speaker list after its last load. GetLastPreset adds it as
         /// the offset for the device entries.
         /// </summary>

@@ -852,6 +852,10 @@ namespace AlriNo
         private void StartValueChangedTimer()
         {
             ValueChangedTimer = new DispatcherTimer();
+            ValueChangedTimer.Tick += new EventHandler(ValueChangedTimer_Tick);
+            // A choice is sent within half a second, while the window stays open.
+            ValueChangedTimer.Interval = new TimeSpan(0, 0, 0, 0, 500);
+            ValueChangedTimer.Start();
         }
 
         private void ValueChangedTimer_Tick(object sender, EventArgs e)
