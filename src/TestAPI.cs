@@ -121,13 +121,14 @@ namespace AlriNo
                     // value is cast straight to the enum, so fractional doubles are truncated.
                     RecorderCommand recCmd = (RecorderCommand)value;
                     switch (recCmd) {
-                    case RecorderCommand.Start:
-                        ValueCallbackFromAPIToLayer(APIValueType.RecorderStatus, (double)RecorderStatus.Recording);
+                    case RecorderCommand.StarAudioRecording:
+                    case RecorderCommand.StartVideoRecording:
+                        ValueCallbackFromAPIToLayer(APIValueType.RecorderStatus, (double)RecorderStatusType.RecorderStarted);
                         break;
                     case RecorderCommand.Pause:
                     case RecorderCommand.Resume:
                         // Both Pause and Resume report Paused.
-                        ValueCallbackFromAPIToLayer(APIValueType.RecorderStatus, (double)RecorderStatus.Paused);
+                        ValueCallbackFromAPIToLayer(APIValueType.RecorderStatus, (double)RecorderStatusType.RecorderPaused);
                         break;
                     }
                     break;

@@ -1539,13 +1539,15 @@ namespace AlriNo.Controls
         {
             switch (state)
             {
-                case PlaybackWaveform.MouseState.MouseDown:
-                    // Remembers whether playback was running when the drag began, so MouseUp
+                case PlaybackWaveform.MouseState.MeterMouseDown:
+                case PlaybackWaveform.MouseState.SliderLeftMouseDown:
+                case PlaybackWaveform.MouseState.SliderRightMouseDown:
+                    // Remembers whether playback was running when the drag began, so the release
                     // resumes only playback that this drag paused.
                     m_PausePlayerByPlaybackWaveform = IsPlaying;
                     PausePlayer();
                     break;
-                case PlaybackWaveform.MouseState.MouseUp:
+                case PlaybackWaveform.MouseState.Normal:
                     if (m_PausePlayerByPlaybackWaveform)
                     {
                         m_PausePlayerByPlaybackWaveform = false;

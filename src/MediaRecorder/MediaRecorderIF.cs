@@ -77,6 +77,7 @@ namespace AlriNo.MediaRecorder
 	public delegate void VideoStatusChangedDelegate(PreviewStatusType status);
 	public delegate void PlayerStatusChangedDelegate(PlaybackStatusType status);
 	public delegate void RecorderStatusChangedDelegate(RecorderStatusType status);
+	public delegate void SwitchCameraChangedDelegate(bool enabled);
 
 	// Metadata information.
 	public static class FileMetadata
@@ -102,5 +103,79 @@ namespace AlriNo.MediaRecorder
 		/// </summary>
 		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = FileMetadata.MAX_PATH)]
 		public string strFilePath;
+	}
+
+	/// <summary>
+	/// Settings and waveform stored with a recording. Arrays are inline and sized by FileMetadata,
+	/// so the record has the fixed size the engine's list packs back to back.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public struct RecordFileMetadata
+	{
+		public uint Version;
+		public long StartPostion;
+		public long EndPostion;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst = FileMetadata.MAX_PARAMETERS)]
+		public uint[] ParameterIndexes;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst = FileMetadata.MAX_PARAMETERS)]
+		public int[] ParameterValues;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst = FileMetadata.MAX_PLAYBACK_TIME)]
+		public float[] PlaybackTime;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst = FileMetadata.MAX_PLAYBACK_LEVEL)]
+		public float[] PlaybackLevel;
+		public long Duration;
+		public int FileIndex;
+	}
+
+	/// <summary>
+	/// One entry of the engine's record list (ChunkValueType.GetFileMetaDataList).
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+	public struct RecordFile
+	{
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = FileMetadata.MAX_PATH)]
+		public string FileName;
+		public RecordFileMetadata Metadata;
+	}
+
+	/// <summary>
+	/// The record list as read from the engine: an int count followed by Count RecordFile entries.
+	/// </summary>
+	public struct RecordFiles
+	{
+		public int Count;
+		public RecordFile[] Buffer;
+	}
+
+	[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+	public struct RecordingFileData
+	{
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = FileMetadata.MAX_PATH)]
+		public string FileName;
+		public int FileIndex;
+	}
+
+	[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+	public struct RenameFileData
+	{
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = FileMetadata.MAX_PATH)]
+		public string OldFileName;
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = FileMetadata.MAX_PATH)]
+		public string NewFileName;
+	}
+
+	[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+	public struct ExportFile
+	{
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = FileMetadata.MAX_PATH)]
+		public string SourceFile;
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = FileMetadata.MAX_PATH)]
+		public string DestFile;
+		public long StartPostion;
+		public long EndPostion;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst = FileMetadata.MAX_PARAMETERS)]
+		public uint[] ParameterIndexes;
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst = FileMetadata.MAX_PARAMETERS)]
+		public int[] ParameterValues;
 	}
 }
