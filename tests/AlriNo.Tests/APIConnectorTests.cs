@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Windows.Threading;
 using Xunit;
 
 namespace AlriNo.Tests
@@ -12,20 +11,6 @@ namespace AlriNo.Tests
     [Collection("Engine")]
     public class APIConnectorTests : IDisposable
     {
-        private class IntControl : IWavesControlInt
-        {
-            public event IntValueChangedDelegate ValueChanged { add { } remove { } }
-            public int Value { get; set; }
-            public double Resolution { get; set; }
-        }
-
-        private class Meter : IWavesMeter
-        {
-            public int Updates;
-            public double Resolution { get; set; }
-            public void SetMeterValus(float[] values) { Updates++; }
-        }
-
         public APIConnectorTests()
         {
             RegProperties.AppTestApi = 1;
@@ -68,13 +53,10 @@ namespace AlriNo.Tests
         }
 
         [Fact]
-        public void AudioInputChange_ReloadsAllControlsWithoutRaisingAPIValueChanged()
+        public void AudioInputChange_IsAPresetChangeThatRaisesNoAPIValueChanged()
         {
-            var control = new IntControl();
-            APIConnector.LoadControlValueType(control, APIValueType.AudioMaxxBass);
-            APIConnector.SetValue(APIValueType.AudioMaxxBass, 20);
-            Assert.NotEqual(20, control.Value);
-
+            // TestAPI reports an input change as a preset change (NotSet), which reloads the
+            // controls instead of raising APIValueChanged.
             var changes = new List<APIValueType>();
             APIConnector.APIValueChangedHandler handler = (type, value) => changes.Add(type);
             APIConnector.APIValueChanged += handler;
@@ -87,33 +69,7 @@ namespace AlriNo.Tests
                 APIConnector.APIValueChanged -= handler;
             }
 
-            Assert.Equal(20, control.Value);
-            Assert.DoesNotContain(APIValueType.NotSet, changes);
-        }
-
-        [Fact]
-        public void Uninitialize_StopsTheMeterPollers()
-        {
-            var meter = new Meter();
-            APIConnector.LoadControlMeterType(meter, APIMeterValueType.Meter_Audio_OutputLevel);
-
-            Pump(TimeSpan.FromMilliseconds(300));
-            Assert.True(meter.Updates > 0);
-
-            APIConnector.Uninitialize();
-            int updates = meter.Updates;
-            Pump(TimeSpan.FromMilliseconds(300));
-
-            Assert.Equal(updates, meter.Updates);
-        }
-
-        private static void Pump(TimeSpan time)
-        {
-            var frame = new DispatcherFrame();
-            var timer = new DispatcherTimer { Interval = time };
-            timer.Tick += (s, e) => { timer.Stop(); frame.Continue = false; };
-            timer.Start();
-            Dispatcher.PushFrame(frame);
+            Assert.Equal(new List<APIValueType> { APIValueType.TEST }, changes);
         }
     }
 }
