@@ -21,7 +21,7 @@ namespace AlriNo.Controls
         private int m_MinValue = 0;
         private int m_MaxValue = 100;
         private AudioInputType m_AudioInput = AudioInputType.NoDevice;
-        private SurroundAudioChannelsType m_ChannelsType = SurroundAudioChannelsType.SurroundAudioChannels_None;
+        private SurroundAudioChannelsType m_ChannelsType = SurroundAudioChannelsType.SurroundAudioChannel_Stereo;
         #endregion
 
         #region Events

@@ -908,7 +908,8 @@ namespace AlriNo.Controls
         }
 
         /// <summary>
-        /// Sends an EQ band change to the API, then re-evaluates which genre the sliders now match.
+        /// Sends a knob or EQ band change to the API. After a band change it re-evaluates which
+        /// genre the sliders now match.
         /// Any change marks the panel as having unsaved values.
         /// </summary>
         private void Control_ValueChanged(IWavesControlInt sender, int value)
@@ -1435,7 +1436,7 @@ namespace AlriNo.Controls
                                 SetAPIAudioInput(inputType);
                                 SetAudioInput();
                             }
-                            preset.OnSelectionChanged(false);
+                            preset.OnSelectionChanged(true);
                             APIConnector.SetValue(APIValueType.SmoothingMode, 0d);
                         }
                     }
