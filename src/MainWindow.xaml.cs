@@ -103,7 +103,7 @@ namespace AlriNo
             {
                 // Stopped before switching so the page change runs once even if it throws.
                 m_NxStartupPageTimer.Stop();
-                TopMenu_MenuClick(MenuControl.MenuCommand.MenuWavesNX);
+                TopMenu.OnMenuClick(MenuControl.MenuCommand.MenuWavesNX);
             }
             catch (Exception exception)
             {
@@ -454,6 +454,9 @@ namespace AlriNo
 
                 audioPanel.AudioInputChanged += AudioPanel_AudioInputChanged;
                 wavesNXPanel.TrackingStateChanged += WavesNXPanel_TrackingStateChanged;
+                audioPanel.GotoHome += Panel_GotoHome;
+                voicePanel.GotoHome += Panel_GotoHome;
+                wavesNXPanel.GotoHome += Panel_GotoHome;
 
                 UserNotification.GetUserNotification();
 

@@ -150,6 +150,23 @@ namespace AlriNo.Controls
             return false;
         }
 
+        /// <summary>
+        /// Each loaded page gets its own document, so the context-menu handler is attached to it
+        /// on every load, by the event interface's GUID and oncontextmenu's DispId, 1023.
+        /// </summary>
+        private void WbBrowser_LoadCompleted(object sender, System.Windows.Navigation.NavigationEventArgs e)
+        {
+            try
+            {
+                System.Runtime.InteropServices.ComEventsHelper.Combine(wbBrowser.Document, typeof(HTMLDocumentEvents2).GUID, 1023,
+                    new HTMLDocumentEvents2_oncontextmenuEventHandler(Document_oncontextmenu));
+            }
+            catch (Exception ex)
+            {
+                AppHelper.ErrorHandler(ex, true);
+            }
+        }
+
         #region Browser Operation
 
         /// <summary>
