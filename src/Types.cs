@@ -55,7 +55,8 @@ namespace AlriNo
 	{
 		AudioChannel_Stereo,
 		AudioChannel_Surround51,
-		AudioChannel_Surround71
+		AudioChannel_Surround71,
+		eNone = -1
 	}
 
 	/// <summary>
@@ -86,7 +87,8 @@ namespace AlriNo
 		Voice,
 		TorritixCinema,
 		NxSpeakers,
-		Neural360
+		Neural360,
+		eNone = -1
 	}
 
 	public enum Neural360PowerEnabledState
@@ -185,7 +187,8 @@ namespace AlriNo
 	{
 		PlayerStopped,
 		PlayerPaused,
-		PlayerStarted
+		PlayerStarted,
+		PlayerUnknown = -1
 	}
 
 	public enum PreviewCommand
@@ -252,14 +255,17 @@ namespace AlriNo
 	{
 		StopRecording,
 		StarAudioRecording,
-		StartVideoRecording
+		StartVideoRecording,
+		Pause = 3,
+		Resume = 4
 	}
 
 	public enum RecorderStatusType
 	{
 		RecorderStopped,
 		RecorderStarted,
-		RecorderDisconnected
+		RecorderDisconnected,
+		RecorderPaused = 3
 	}
 
 	internal enum RecordingSessionState

@@ -279,6 +279,7 @@ namespace AlriNo.Controls
         {
             if (m_ImageCommand != null)
             {
+                m_ImageCommand.Source = image;
             }
         }
 

@@ -50,7 +50,7 @@ namespace AlriNo.Controls
         /// </summary>
         private bool m_StatusBarDisableMode = false;
 
-        private VoiceInputType m_VoiceInput = VoiceInputType.None;
+        private VoiceInputType m_VoiceInput = VoiceInputType.InternalMicrophone;
 
         private MaxxSenseState m_MaxxSenseState = MaxxSenseState.None;
 
@@ -261,7 +261,7 @@ namespace AlriNo.Controls
         /// Items.Clear and Add raise SelectionChanged. The flag suppresses the first of these, and
         /// listProfiles_SelectionChanged then sets it back to true. The list item index is the
         /// profile number, so the order here must match the API's profile numbering. Input types
-        /// other than None, Overdrive and Dynamic leave the list empty.
+        /// other than the internal, external and headset microphones leave the list empty.
         /// </summary>
         private void LoadProfilesList()
         {
@@ -270,15 +270,15 @@ namespace AlriNo.Controls
             this.listProfiles.Items.Clear();
             switch (m_VoiceInput)
             {
-                case VoiceInputType.None:
+                case VoiceInputType.InternalMicrophone:
                     this.listProfiles.Items.Add(AppHelper.GetResource("VoicePanel_QuiteOffice"));
                     this.listProfiles.Items.Add(AppHelper.GetResource("VoicePanel_LoudOffice"));
                     this.listProfiles.Items.Add(AppHelper.GetResource("VoicePanel_PrivateCall"));
                     this.listProfiles.Items.Add(AppHelper.GetResource("VoicePanel_Outdoor"));
                     this.listProfiles.Items.Add(AppHelper.GetResource("VoicePanel_Home"));
                     break;
-                case VoiceInputType.Overdrive:
-                case VoiceInputType.Dynamic:
+                case VoiceInputType.ExternalMicrophone:
+                case VoiceInputType.HeadsetMicrophone:
                     this.listProfiles.Items.Add(AppHelper.GetResource("VoicePanel_LoudAndClear"));
                     this.listProfiles.Items.Add(AppHelper.GetResource("VoicePanel_PrivateCall"));
                     break;

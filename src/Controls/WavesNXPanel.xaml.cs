@@ -29,7 +29,7 @@ namespace AlriNo.Controls
         private NXAudioChannelsType m_NXChannelsType;
 
         private NxDimensionState m_DimensionState = NxDimensionState.eNxNone;
-        private AudioInputType m_AudioInputType = AudioInputType.eInputNone;
+        private AudioInputType m_AudioInputType = AudioInputType.NoDevice;
         private Dictionary<StatusBar.StatusBarType, bool> m_StatusBarState = new Dictionary<StatusBar.StatusBarType, bool>()
         {
             {StatusBar.StatusBarType.None, true },
@@ -426,17 +426,16 @@ namespace AlriNo.Controls
                 bool hp = false;
                 switch (audioInput)
                 {
-                    case AudioInputType.eSpeaker:
-                    case AudioInputType.eMic:
-                    case AudioInputType.eMicAndSpeaker:
+                    case AudioInputType.InternalSpeakers:
+                    case AudioInputType.ExternalMic:
                         hp = false;
                         break;
-                    case AudioInputType.eHeadphone:
-                    case AudioInputType.eHeadset:
-                    case AudioInputType.ePluggedHeadsetDevice:
-                    case AudioInputType.eBluetoothHeadphone:
-                    case AudioInputType.eBluetoothHeadset:
-                    case AudioInputType.eUsbHeadset:
+                    case AudioInputType.HeadphonesSmall:
+                    case AudioInputType.HeadphonesMedium:
+                    case AudioInputType.HeadphonesLarge:
+                    case AudioInputType.HeadsetSmall:
+                    case AudioInputType.HeadsetMedium:
+                    case AudioInputType.HeadsetLarge:
                         hp = true;
                         break;
                 }
