@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Microsoft.Win32;
 using Xunit;
 
 namespace AlriNo.Tests
@@ -11,6 +12,8 @@ namespace AlriNo.Tests
     [Collection("Engine")]
     public class APIConnectorTests : IDisposable
     {
+        private readonly SavedRegistryKey m_Registry = new SavedRegistryKey(Registry.CurrentUser);
+
         public APIConnectorTests()
         {
             RegProperties.AppTestApi = 1;
@@ -20,6 +23,7 @@ namespace AlriNo.Tests
         public void Dispose()
         {
             APIConnector.Uninitialize();
+            m_Registry.Dispose();
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using Microsoft.Win32;
 using Xunit;
 
 namespace AlriNo.Tests
@@ -11,6 +12,8 @@ namespace AlriNo.Tests
     [Collection("Engine")]
     public class AudioPresetsTests : IDisposable
     {
+        private readonly SavedRegistryKey m_Registry = new SavedRegistryKey(Registry.CurrentUser);
+
         public AudioPresetsTests()
         {
             RegProperties.AppTestApi = 1;
@@ -20,6 +23,7 @@ namespace AlriNo.Tests
         public void Dispose()
         {
             APIConnector.Uninitialize();
+            m_Registry.Dispose();
         }
 
         [Fact]

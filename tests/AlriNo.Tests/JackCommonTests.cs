@@ -1,14 +1,24 @@
+using System;
+using Microsoft.Win32;
 using Xunit;
 
 namespace AlriNo.Tests
 {
     [Collection("Engine")]
-    public class JackCommonTests
+    public class JackCommonTests : IDisposable
     {
+        private readonly SavedRegistryKey m_Registry = new SavedRegistryKey(Registry.CurrentUser);
+
         public JackCommonTests()
         {
             RegProperties.AppTestApi = 1;
             APIConnector.Initialize(false);
+        }
+
+        public void Dispose()
+        {
+            APIConnector.Uninitialize();
+            m_Registry.Dispose();
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using AlriNo.MediaRecorder;
+using Microsoft.Win32;
 using Xunit;
 
 namespace AlriNo.Tests
@@ -15,6 +16,8 @@ namespace AlriNo.Tests
     [Collection("Engine")]
     public class RecordingTests : IDisposable
     {
+        private readonly SavedRegistryKey m_Registry = new SavedRegistryKey(Registry.CurrentUser);
+
         public RecordingTests()
         {
             RegProperties.AppTestApi = 1;
@@ -24,6 +27,7 @@ namespace AlriNo.Tests
         public void Dispose()
         {
             APIConnector.Uninitialize();
+            m_Registry.Dispose();
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using Microsoft.Win32;
 using Windows.UI.Notifications;
 using Xunit;
 
@@ -19,8 +20,8 @@ namespace AlriNo.Tests
         private const string AppId = "TelteLix.MaxxAudio.AlriNo";
         private readonly HttpListener m_Dashboard = new HttpListener();
         private readonly string m_DashboardUrl = "http://127.0.0.1:" + FreePort() + "/dashboard";
-        private readonly string m_OldDashboardUrl = RegProperties.AppPrimaryDashboardUrl;
-        private readonly int m_OldVersion = RegProperties.UserNotificationVersion;
+        private readonly SavedRegistryKey m_UserRegistry = new SavedRegistryKey(Registry.CurrentUser);
+        private readonly SavedRegistryKey m_MachineRegistry = new SavedRegistryKey(Registry.LocalMachine);
         private readonly string m_Shortcut = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Programs), "AlriNo.lnk");
         private readonly bool m_ShortcutMade;
         private int m_Requests;
@@ -40,8 +41,8 @@ namespace AlriNo.Tests
         {
             m_Dashboard.Close();
             if (m_ShortcutMade) File.Delete(m_Shortcut);
-            RegProperties.AppPrimaryDashboardUrl = m_OldDashboardUrl;
-            RegProperties.UserNotificationVersion = m_OldVersion;
+            m_UserRegistry.Dispose();
+            m_MachineRegistry.Dispose();
         }
 
         [Fact]

@@ -3,14 +3,21 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using Microsoft.Win32;
 using Xunit;
 
 namespace AlriNo.Tests
 {
     [Collection("Engine")]
-    public class WebsiteContentTests
+    public class WebsiteContentTests : IDisposable
     {
+        private readonly SavedRegistryKey m_Registry = new SavedRegistryKey(Registry.LocalMachine);
         private const string Page = "<html><body>dashboard</body></html>";
+
+        public void Dispose()
+        {
+            m_Registry.Dispose();
+        }
 
         [Fact]
         public void LoadContent_DashboardFromRegistry_SavesPageToCache()
