@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Microsoft.Win32;
 using Xunit;
 
 namespace AlriNo.Tests
@@ -10,22 +9,8 @@ namespace AlriNo.Tests
     /// chosen through the registry as a user would.
     /// </summary>
     [Collection("Engine")]
-    public class APIConnectorTests : IDisposable
+    public class APIConnectorTests : EngineTest
     {
-        private readonly SavedRegistryKey m_Registry = new SavedRegistryKey(Registry.CurrentUser);
-
-        public APIConnectorTests()
-        {
-            RegProperties.AppTestApi = 1;
-            APIConnector.Initialize(false);
-        }
-
-        public void Dispose()
-        {
-            APIConnector.Uninitialize();
-            m_Registry.Dispose();
-        }
-
         [Fact]
         public void SetValue_ReadsBackAndEngineCallbackReachesAPIValueChanged()
         {

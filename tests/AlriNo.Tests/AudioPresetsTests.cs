@@ -1,5 +1,4 @@
 using System;
-using Microsoft.Win32;
 using Xunit;
 
 namespace AlriNo.Tests
@@ -10,22 +9,8 @@ namespace AlriNo.Tests
     /// resources when built, so the registry chain is tested through RegPresets.
     /// </summary>
     [Collection("Engine")]
-    public class AudioPresetsTests : IDisposable
+    public class AudioPresetsTests : EngineTest
     {
-        private readonly SavedRegistryKey m_Registry = new SavedRegistryKey(Registry.CurrentUser);
-
-        public AudioPresetsTests()
-        {
-            RegProperties.AppTestApi = 1;
-            APIConnector.Initialize(false);
-        }
-
-        public void Dispose()
-        {
-            APIConnector.Uninitialize();
-            m_Registry.Dispose();
-        }
-
         [Fact]
         public void UserPresetSavedToRegistry_ReadsBackWithItsValues()
         {

@@ -14,6 +14,27 @@ namespace AlriNo.Tests
     }
 
     /// <summary>
+    /// A test class on the simulated engine TestAPI, chosen through the registry as a user would;
+    /// the registry is put back and the engine uninitialized after each test.
+    /// </summary>
+    public abstract class EngineTest : IDisposable
+    {
+        private readonly SavedRegistryKey m_Registry = new SavedRegistryKey(Registry.CurrentUser);
+
+        protected EngineTest()
+        {
+            RegProperties.AppTestApi = 1;
+            APIConnector.Initialize(false);
+        }
+
+        public void Dispose()
+        {
+            APIConnector.Uninitialize();
+            m_Registry.Dispose();
+        }
+    }
+
+    /// <summary>
     /// The program's registry key in one hive, read when made and put back as it was on Dispose:
     /// values the tests added are deleted, changed ones rewritten, and a key that did not exist is
     /// removed again.

@@ -1,26 +1,10 @@
-using System;
-using Microsoft.Win32;
 using Xunit;
 
 namespace AlriNo.Tests
 {
     [Collection("Engine")]
-    public class JackCommonTests : IDisposable
+    public class JackCommonTests : EngineTest
     {
-        private readonly SavedRegistryKey m_Registry = new SavedRegistryKey(Registry.CurrentUser);
-
-        public JackCommonTests()
-        {
-            RegProperties.AppTestApi = 1;
-            APIConnector.Initialize(false);
-        }
-
-        public void Dispose()
-        {
-            APIConnector.Uninitialize();
-            m_Registry.Dispose();
-        }
-
         [Fact]
         public void SendLastAudioInput_WritesInputAndLastPreset()
         {

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using AlriNo.MediaRecorder;
-using Microsoft.Win32;
 using Xunit;
 
 namespace AlriNo.Tests
@@ -14,22 +13,8 @@ namespace AlriNo.Tests
     /// FrameworkElement and cannot load under Mono, so these go through APIConnector as it does.
     /// </summary>
     [Collection("Engine")]
-    public class RecordingTests : IDisposable
+    public class RecordingTests : EngineTest
     {
-        private readonly SavedRegistryKey m_Registry = new SavedRegistryKey(Registry.CurrentUser);
-
-        public RecordingTests()
-        {
-            RegProperties.AppTestApi = 1;
-            APIConnector.Initialize(false);
-        }
-
-        public void Dispose()
-        {
-            APIConnector.Uninitialize();
-            m_Registry.Dispose();
-        }
-
         [Fact]
         public void GetFileMetaDataList_CarriesEachFileOfTheRecordingFolder()
         {
