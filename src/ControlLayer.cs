@@ -275,8 +275,8 @@ namespace AlriNo
 
         /// <summary>
         /// Strings go out as ANSI with size set to their character count, which excludes the
-        /// terminator. Other objects are marshalled as a structure of Marshal.SizeOf bytes. Neither
-        /// buffer is freed here.
+        /// terminator. Other objects are marshalled as a structure of Marshal.SizeOf bytes. Either
+        /// buffer is freed once the engine has read it.
         /// </summary>
         public bool SetChunk(uint nParameter, object oObj)
         {
@@ -295,7 +295,22 @@ namespace AlriNo
                 pObj = Marshal.AllocHGlobal(size);
                 Marshal.StructureToPtr(oObj, pObj, false);
             }
-            return WavesFXAPI.WavesFX_SetChunk(m_WFXHandle, nParameter, pObj, (ulong)size);
+            try
+            {
+                return WavesFXAPI.WavesFX_SetChunk(m_WFXHandle, nParameter, pObj, (ulong)size);
+            }
+            finally
+            {
+                if (oObj.GetType() == typeof(string))
+                {
+                    Marshal.FreeCoTaskMem(pObj);
+                }
+                else
+                {
+                    Marshal.DestroyStructure(pObj, oObj.GetType());
+                    Marshal.FreeHGlobal(pObj);
+                }
+            }
         }
 
         /// <summary>

@@ -166,7 +166,7 @@ namespace AlriNo
 
         /// <summary>
         /// Every value is stored as RegistryValueKind.String whatever its type, e.g. 70 becomes
-        /// "70". The key is created on first write. Opened keys are never disposed here.
+        /// "70". The key is created on first write, and closed after each write or read.
         /// </summary>
         public static void SetRegValue(string key, object value, RegistryKeyType type = RegistryKeyType.CurrentUser)
         {
@@ -181,6 +181,7 @@ namespace AlriNo
                 // value.ToString() is what gets stored, so only types whose text form parses back
                 // through the getters are useful here.
                 regkey.SetValue(key, value.ToString(), RegistryValueKind.String);
+                regkey.Close();
             }
         }
         public static object GetRegValue(string key, RegistryKeyType type = RegistryKeyType.CurrentUser)
@@ -191,8 +192,10 @@ namespace AlriNo
                 // A missing key yields null rather than an exception, and that null flows to the
                 // callers' defaults.
                 RegistryKey regkey = regroot.OpenSubKey(fKey, writable: false);
-                if (regkey != null) {
-                    return regkey.GetValue(key);
+                using (regkey) {
+                    if (regkey != null) {
+                        return regkey.GetValue(key);
+                    }
                 }
             }
             return null;

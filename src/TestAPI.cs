@@ -26,6 +26,7 @@ namespace AlriNo
         /// </summary>
         private RecordFiles? m_RecordsList;
         private bool m_RunTestThread = true;
+        private TestThread m_TestThread;
         #endregion
 
         #region IAPI members
@@ -83,6 +84,8 @@ namespace AlriNo
             if (m_RunTestThread) {
                 var thread = new TestThread();
                 thread.APIValueUpdated += Test_APIValueUpdated;
+                m_TestThread?.Stop();
+                m_TestThread = thread;
                 thread.Start();
             }
         }
@@ -181,6 +184,7 @@ namespace AlriNo
 
         public bool Uninitialize()
         {
+            m_TestThread?.Stop();
             return true;
         }
 
@@ -266,8 +270,8 @@ namespace AlriNo
             if (pa == ChunkValueType.GetFileMetaDataList) {
                 RecordFiles rf;
                 if (m_RecordsList == null) {
-                    // When no list is cached, the folder is scanned fresh on each call, so the
-                    // sizing call and the copy call can see different file counts.
+                    // When no list is cached, the folder is scanned; the sizing call keeps that list
+                    // so the copy call writes the same file count it was sized for.
                     rf = GetRecords();
                 }
                 else {
@@ -294,6 +298,7 @@ namespace AlriNo
                 else {
                     int sizeInBytes = sizeUInt32 + sizeArray;
                     size = (uint)sizeInBytes;                           
+                    m_RecordsList = rf;
                 }
             }
             return true;
@@ -380,6 +385,10 @@ namespace AlriNo
             public void Start()
             {
                 ValueChangedTimer.Start();
+            }
+            public void Stop()
+            {
+                ValueChangedTimer.Stop();
             }
             private void ValueChangedTimer_Tick(object sender, EventArgs e)
             {

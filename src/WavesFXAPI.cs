@@ -45,6 +45,11 @@ namespace AlriNo
         /// </summary>
         private static WAVES_CALLBACK_PARAMETER_CHANGED_Delegate mProc_Callback;
         private static WAVES_CALLBACK_PRESET_CHANGED_Delegate mProc_Callback_Preset;
+        /// <summary>
+        /// The user-data blocks handed to native code by the registrations, freed by
+        /// WavesFX_Uninitialize once the engine has let the connection go.
+        /// </summary>
+        private static List<IntPtr> mUserData = new List<IntPtr>();
 
         #region Callbacks
 
@@ -72,10 +77,12 @@ namespace AlriNo
 
         #region LoadDll
         /// <summary>
-        /// Returns false only when LoadLibrary fails. A later call replaces the stored handle.
+        /// Returns false only when LoadLibrary fails. A later call frees the library loaded before.
         /// </summary>
         public static bool LoadDll(string path)
         {
+            if (pDll != IntPtr.Zero)
+                FreeDll();
             pDll = NativeMethods.LoadLibrary(path);
 
             if (pDll == IntPtr.Zero) return false;
@@ -87,6 +94,8 @@ namespace AlriNo
         public static void FreeDll()
         {
             NativeMethods.FreeLibrary(pDll);
+            pDll = IntPtr.Zero;
+            mProcPointers.Clear();
         }
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
@@ -208,9 +217,10 @@ namespace AlriNo
             mProc_Callback = new WAVES_CALLBACK_PARAMETER_CHANGED_Delegate(fnToCall);
             IntPtr userDataPtr;
             // This block is not freed here. The pointer goes to native code for later callbacks
-            // and has to stay valid while they can arrive.
+            // and has to stay valid while they can arrive; WavesFX_Uninitialize frees it.
             userDataPtr = Marshal.AllocHGlobal(Marshal.SizeOf(userData));
             Marshal.StructureToPtr(userData, userDataPtr, false);
+            mUserData.Add(userDataPtr);
             // nFuture is always passed as 0 here.
             return (bool)((WavesFX_RegisterChangeNotification_Delegate)procToCall)(wfx, 0, mProc_Callback, userDataPtr);
         }
@@ -223,6 +233,7 @@ namespace AlriNo
             IntPtr userDataPtr;
             userDataPtr = Marshal.AllocHGlobal(Marshal.SizeOf(userData));
             Marshal.StructureToPtr(userData, userDataPtr, false);
+            mUserData.Add(userDataPtr);
             return (bool)((WavesFX_Preset_RegisterChangeNotification_Delegate)procToCall)(wfx, mProc_Callback_Preset, userDataPtr);
         }
 
@@ -251,6 +262,15 @@ namespace AlriNo
             // Clearing the cache after the native call makes later calls resolve their exports
             // again.
             mProcPointers.Clear();
+            if (bRtn)
+            {
+                foreach (IntPtr userDataPtr in mUserData)
+                {
+                    Marshal.DestroyStructure(userDataPtr, typeof(CallBackData));
+                    Marshal.FreeHGlobal(userDataPtr);
+                }
+                mUserData.Clear();
+            }
             return bRtn;
         }
 

@@ -24,6 +24,7 @@ namespace AlriNo.Tests
             bool videosExisted = Directory.Exists(videos);
             bool folderExisted = Directory.Exists(folder);
             string[] names = { "rec_test_a.wav", "rec_test_b.wmv" };
+            string late = Path.Combine(folder, "rec_test_c.wav");
             Directory.CreateDirectory(folder);
             IntPtr buffer = IntPtr.Zero;
             try
@@ -38,6 +39,8 @@ namespace AlriNo.Tests
                 ulong length = 0;
                 Assert.True(APIConnector.GetChunk(ChunkValueType.GetFileMetaDataList, IntPtr.Zero, ref length));
                 buffer = Marshal.AllocHGlobal((int)length);
+                // A file that arrives between the two calls must not overrun the buffer sized by the first.
+                File.WriteAllText(late, "");
                 Assert.True(APIConnector.GetChunk(ChunkValueType.GetFileMetaDataList, buffer, ref length));
                 int count = Marshal.ReadInt32(buffer);
                 int size = Marshal.SizeOf(typeof(RecordFile));
@@ -55,6 +58,7 @@ namespace AlriNo.Tests
             finally
             {
                 Marshal.FreeHGlobal(buffer);
+                File.Delete(late);
                 foreach (string name in names)
                 {
                     File.Delete(Path.Combine(folder, name));
