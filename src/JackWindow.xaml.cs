@@ -38,6 +38,14 @@ namespace AlriNo
         {
             if (type == APIValueType.AudioInput)
             {
+                // The engine may report from another thread; the combo boxes below are read and
+                // reloaded on the UI thread only.
+                if (!Dispatcher.CheckAccess())
+                {
+                    Dispatcher.Invoke(new Action(delegate() { SetAPIValue(type, value); }));
+                    return;
+                }
+
                 AudioInputType audioInput = (AudioInputType)APIConnector.ObjectToInt(value);
                 // The UI is reloaded only when the reported input, or the saved last preset for
                 // its device type, differs from what is shown. This avoids resetting combo boxes
@@ -46,7 +54,11 @@ namespace AlriNo
                 {
                     m_AudioInput = audioInput;
                     LoadPresets();
+                    // LoadPresets raised the flag again, so it is lowered while the current input
+                    // is selected: that selection is no preset change of the user's.
+                    m_bIsWindowLoadComplete = false;
                     SetSelectedDevice(audioInput);
+                    m_bIsWindowLoadComplete = true;
                     // The value is recorded only if a row could be selected. Inputs whose row is
                     // hidden leave the pending value unchanged.
                     if (listDevices.SelectedIndex != -1)
@@ -542,7 +554,9 @@ namespace AlriNo
                 {
                     // The write is skipped when the service already reports the chosen input, and
                     // the choice is counted as sent.
-                    if (GetAudioInput() != m_ValueParms.Value)
+                    // A choice still pending, such as another preset of the same input, is sent
+                    // all the same.
+                    if (GetAudioInput() != m_ValueParms.Value || m_ValueParms.IsChanged)
                     {
                         m_AudioInputSendOut = JackCommon.SendLastAudioInput(m_AudioInput, m_ValueParms, m_JackDevices, m_JackIndex, m_IsPresetChanged, true);
                     }

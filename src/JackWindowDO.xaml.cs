@@ -409,7 +409,8 @@ namespace AlriNo {
             try {
                 if (!m_AudioInputSendOut) {
                     // Determine whether change the audio input
-                    if (GetAudioInput() != m_ValueParms.Value) {
+                    // or whether a choice is still pending, such as another preset of the same input
+                    if (GetAudioInput() != m_ValueParms.Value || m_ValueParms.IsChanged) {
                         m_AudioInputSendOut = JackCommon.SendLastAudioInput(m_AudioInput, m_ValueParms, m_JackDevices, m_JackIndex, m_IsPresetChanged, false);
                     }
                     else {
@@ -673,6 +674,13 @@ namespace AlriNo {
         /// Provide a general way to set IAPIControl's APIValue.
         /// </summary>
         public void SetAPIValue(APIValueType type, object value) {
+            // The engine may report from another thread; the combo boxes are read and reloaded
+            // on the UI thread only.
+            if (!Dispatcher.CheckAccess()) {
+                Dispatcher.Invoke(new Action(() => { SetAPIValue(type, value); }));
+                return;
+            }
+
             switch (type) {
                 case APIValueType.AudioInput:
                     AudioInputType audioInput = (AudioInputType)APIConnector.ObjectToInt(value);
@@ -682,7 +690,11 @@ namespace AlriNo {
                         // recorded below only if some row ended up selected.
                         m_AudioInput = ((RegProperties.IsJackChangedByUser) == 0) ? AudioInputType.InternalSpeakers : audioInput;
                         LoadPresets();
+                        // LoadPresets raised the flag again; selecting the current input is no
+                        // preset change of the user's, so the handlers stay inactive meanwhile.
+                        m_bIsWindowLoadComplete = false;
                         SetSelectedDevice(m_AudioInput);
+                        m_bIsWindowLoadComplete = true;
                         if (-1 != listDevices.SelectedIndex) {
                             m_ValueParms.Value = audioInput;
                         }
