@@ -72,7 +72,7 @@ namespace AlriNo
             {
                 if (IsShellDLLExistInCurrentDirectory() == false)
                 {
-                    var regKey = Registry.LocalMachine.OpenSubKey(WavesFXHelper.GetSettingsRegKey());
+                    using var regKey = Registry.LocalMachine.OpenSubKey(WavesFXHelper.GetSettingsRegKey());
                     if (regKey == null)
                     {
                         return false;
@@ -488,6 +488,10 @@ namespace AlriNo
                         }
                         else if (ProjectType.ProjectType_NextGen == projType)
                         {
+                            // Called explicitly because the Environment.Exit below skips the
+                            // finally block.
+                            APIConnector.Uninitialize();
+
                             Environment.Exit(0);
                         }
                         else if (ProjectType.ProjectType_Default == projType)

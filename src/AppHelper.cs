@@ -349,7 +349,9 @@ namespace AlriNo
                         {
                             // WrapPanel is the only panel this method recurses into. Other panels'
                             // children are not scaled here.
-                            SetResolution(component as WrapPanel, resolution);
+                            // Its own size and margin were already scaled above, so only its
+                            // children are processed.
+                            SetResolution(component as WrapPanel, resolution, false);
                         }
                         else if (IsWavesControl(component.GetType()))
                         {
@@ -428,7 +430,9 @@ namespace AlriNo
                         ColumnDefinition column = def as ColumnDefinition;
                         // Values of 1 or less are skipped, so star-sized "*" columns keep their
                         // ratio. Auto columns are skipped too.
-                        if (column.Width.Value > 1)
+                        // Star columns of any weight, such as "2*", are skipped as well: only pixel
+                        // widths are scaled.
+                        if (column.Width.IsAbsolute && column.Width.Value > 1)
                         {
                             // The new GridLength has no unit type given, so the column becomes a
                             // fixed pixel width.
@@ -832,8 +836,9 @@ namespace AlriNo
                     string appTitle = GetAppTitle();
                     MessageBox.Show(ex.Message, appTitle, MessageBoxButton.OK, MessageBoxImage.Hand);
                 }
-                LogAppend(ex);
             }
+            // Every exception is logged, also a later one of an HResult already shown.
+            LogAppend(ex);
         }
         /// <summary>
         /// Gets the value indecated the app is for a specific customer or not.
@@ -951,6 +956,8 @@ namespace AlriNo
                 System.Diagnostics.EventLog.CreateEventSource(sLog, sSource);
 
             // The HResult is passed as the event ID, which the event log limits to 0..65535.
+            // Only its low 16 bits, the error code, are kept so that every HResult fits.
+            code &= 0xFFFF;
             System.Diagnostics.EventLog.WriteEntry(sLog, sMessage, System.Diagnostics.EventLogEntryType.Warning, code);
         }
 

@@ -463,7 +463,9 @@ namespace AlriNo
                         // LoadComboBox runs for external speakers, and it keeps its last value
                         // otherwise. For example, with three defaults and two user presets the
                         // count is 5, so the second device (offset 1) maps to 6.
-                        if (RegProperties.AudioLastTorritixSpeakersPreset < (int)APIConnector.GetTorritixOutputDevice().Count)
+                        // The saved index carries the same offset, so a device entry lies below
+                        // ExternalSpeakerCount plus the device count.
+                        if (RegProperties.AudioLastTorritixSpeakersPreset < AudioPresets.ExternalSpeakerCount + (int)APIConnector.GetTorritixOutputDevice().Count)
                             index = inputType - (AudioInputType)APIConnector.TorritixDeviceName.TORRITIX_DEVICE_START_INDEX + AudioPresets.ExternalSpeakerCount;
                         break;
 

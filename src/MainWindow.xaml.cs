@@ -640,11 +640,13 @@ namespace AlriNo
                     m_AboutDialog.FlowDirection = this.FlowDirection;
                     m_AboutDialog.Owner = mainWindow;
                     SetAboutDialogLocation(mainWindow);
-                    // ShowDialog blocks until the dialog closes, so the LocationChanged handler
-                    // below is attached only afterwards, and one more is added on each opening.
+                    // The dialog follows the main window while it is open. ShowDialog blocks until
+                    // the dialog closes, and the handler is removed then.
+                    EventHandler followMainWindow = (sender, args) => { SetAboutDialogLocation((Window)sender); };
+                    mainWindow.LocationChanged += followMainWindow;
                     m_AboutDialog.ShowDialog();
 
-                    mainWindow.LocationChanged += (sender, args) => { SetAboutDialogLocation((Window)sender); };
+                    mainWindow.LocationChanged -= followMainWindow;
                 }
                 else
                 {
