@@ -145,15 +145,14 @@ namespace AlriNo.Controls
             set
             {
                 m_AudioInput = value;
+                // Every type at or above InternalSpeakers is drawn with the small external
+                // speakers icons. m_AudioInput still keeps the value as given, and
+                // SetSurroundValue and GetAPIValue read that value.
+                if (value >= AudioInputType.InternalSpeakers)
+                    value = AudioInputType.ExternalSpkrsSmall;
                 var thread = Dispatcher;
                 if (thread.CheckAccess())
                 {
-                    // Every type at or above InternalSpeakers is drawn with the small external
-                    // speakers icons. m_AudioInput still keeps the value as given, and
-                    // SetSurroundValue and GetAPIValue read that value.
-                    if (value >= AudioInputType.InternalSpeakers)
-                        value = AudioInputType.ExternalSpkrsSmall;
-
                     SetAudioInput(value);
                     LoadImages(value);
                 }

@@ -128,7 +128,7 @@ namespace AlriNo.Controls
                 m_MousStart = Mouse.GetPosition(this);
                 // The Y axis is flipped because the fader's bottom margin measures its position
                 // from the bottom edge.
-                SetNewMousePos(this.Height - m_MousStart.Y);
+                SetNewMousePos(this.Height - m_MousStart.Y - cmdFader.Height / 2);
                 Mouse.Capture(this);
             }
         }

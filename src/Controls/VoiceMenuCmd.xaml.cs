@@ -305,8 +305,9 @@ namespace AlriNo.Controls
                 else
                 {
                     // Invoke blocks the calling thread until the UI thread finishes. Only the type
-                    // is passed, so the rerun reads the capture state from the API.
-                    uiDispatcher.Invoke(DispatcherPriority.Normal, new Action(() => SetVoiceInput(type)));
+                    // and the given capture state are passed, so the rerun reads the API only when
+                    // no state was given.
+                    uiDispatcher.Invoke(DispatcherPriority.Normal, new Action(() => SetVoiceInput(type, captureState)));
                 }
             }
             catch (Exception ex)

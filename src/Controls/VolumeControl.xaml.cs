@@ -103,6 +103,8 @@ namespace AlriNo.Controls
 
         private void SetEnable(bool enable)
         {
+            // A muted control stays off.
+            enable = enable && !m_IsMute;
             // This line runs before the thread check, and it also runs again on the marshalled
             // call, so the slider is touched from the calling thread.
             this.sliderControl.Enable = enable;
@@ -124,10 +126,11 @@ namespace AlriNo.Controls
 
         /// <summary>
         /// Muting disables the slider and shows the disabled icon, the same way disabling the
-        /// control does. An unmute re-enables the slider even if Enable is false.
+        /// control does. An unmute re-enables the slider only while Enable is true.
         /// </summary>
         private void SetMute(bool mute)
         {
+            mute = mute || !m_IsEnable;
             this.sliderControl.Enable = !mute;
 
             System.Windows.Threading.Dispatcher dispatcher = this.Dispatcher;
