@@ -159,6 +159,8 @@ namespace AlriNo.Controls
             MouseLeftButtonDown += OnMouseLeftButtonDown;
             MouseUp += OnMouseUp;
             MouseMove += OnMouseMove;
+            LostMouseCapture += OnLostMouseCapture;
+            Unloaded += UserControl_Unloaded;
         }
 
         #endregion
@@ -167,9 +169,15 @@ namespace AlriNo.Controls
         {
             try
             {
-                LoadImages();
+                // A later Loaded keeps the frames and timer of the first one and restarts the
+                // timer that Unloaded stopped.
+                if (m_ImagesList.Count == 0)
+                    LoadImages();
                 SetImageByValue(m_Value);
-                StartValueChangedTimer();
+                if (ValueChangedTimer == null)
+                    StartValueChangedTimer();
+                else
+                    ValueChangedTimer.Start();
                 
                 SetValueBoxLocation(ValueBoxLocation.BelowKnob);
             }
@@ -177,6 +185,12 @@ namespace AlriNo.Controls
             {
                 AppHelper.ErrorHandler(ex, true);
             }
+        }
+
+        private void UserControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            if (ValueChangedTimer != null)
+                ValueChangedTimer.Stop();
         }
 
         #region Private Methods
@@ -243,6 +257,15 @@ namespace AlriNo.Controls
                 Mouse.Capture(null);
                 Mouse.OverrideCursor = m_LastCursor;
             }
+        }
+
+        /// <summary>
+        /// A drag that loses the capture, e.g. to another window, gets no mouse up, so the cursor
+        /// hidden at the press is put back here.
+        /// </summary>
+        private void OnLostMouseCapture(object sender, MouseEventArgs e)
+        {
+            Mouse.OverrideCursor = m_LastCursor;
         }
 
         private void OnMouseMove(object sender, MouseEventArgs e)

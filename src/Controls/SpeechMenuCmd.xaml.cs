@@ -179,6 +179,7 @@ namespace AlriNo.Controls
             m_MeterSpeechFlowerImageTimer = new DispatcherTimer(DispatcherPriority.Render);
             m_MeterSpeechFlowerImageTimer.Tick += new EventHandler(m_MeterSpeechFlowerImageTimer_Tick);
             m_MeterSpeechFlowerImageTimer.Interval = new TimeSpan(0, 0, 0, 0, m_MeterSpeechFlowerImageTimerInterval);
+            Unloaded += UserControl_Unloaded;
         }
 
         #endregion
@@ -201,6 +202,15 @@ namespace AlriNo.Controls
             {
                 AppHelper.ErrorHandler(ex, true);
             }
+        }
+
+        /// <summary>
+        /// Both timers stop while the control is out of the tree; Loaded starts them again.
+        /// </summary>
+        private void UserControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            m_MeterSpeechFlowerAngleTimer.Stop();
+            m_MeterSpeechFlowerImageTimer.Stop();
         }
 
         private void m_MeterSpeechFlowerAngleTimer_Tick(object sender, EventArgs e)
@@ -327,9 +337,9 @@ namespace AlriNo.Controls
                     // MaxValue must differ from MinValue, or the division gives infinity or NaN.
                     double valuePercent = (double)(value - m_MinValue) / (m_MaxValue - m_MinValue);
 
-                    // A value outside the range gives an index outside the list; the resulting
-                    // exception is caught below and the previous frame stays shown.
+                    // A value outside the range shows the first or last frame.
                     int imageIndex = (int)(maxImageIndex * valuePercent);
+                    imageIndex = Math.Max(0, Math.Min(maxImageIndex, imageIndex));
                     var newImage = ImagesList[imageIndex];
                     
                     speechMeter.Source = newImage;

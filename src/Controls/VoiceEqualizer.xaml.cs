@@ -89,7 +89,9 @@ namespace AlriNo.Controls
                 // Bars are built on Loaded rather than in the constructor, so they pick up a
                 // Resolution assigned after construction.
                 APIConnector.LoadControlMeterType(voiceEqualizerLine, APIMeterValueType.Meter_Voice_Aeq);
-                LoadEqualizerBars();
+                // A later Loaded keeps the bars built on the first one.
+                if (EqualizerBarList.Count == 0)
+                    LoadEqualizerBars();
             }
             catch (Exception ex)
             {

@@ -78,6 +78,11 @@ namespace AlriNo.Controls
         }
 
         bool m_IsDisabled = false;
+        /// <summary>
+        /// Set by a left press on the button, so a release that follows a press elsewhere does not
+        /// toggle it.
+        /// </summary>
+        bool m_IsPressed = false;
 
         DispatcherTimer ValueChangedTimer;
 
@@ -139,8 +144,10 @@ namespace AlriNo.Controls
         public WavesNXButton()
         {
             InitializeComponent();
-            // The timer starts in the constructor and keeps ticking for the control's whole life.
+            // The timer starts in the constructor and ticks while the control is loaded;
+            // Unloaded stops it and Loaded starts it again.
             StartValueChangedTimer();
+            Unloaded += ThisControl_Unloaded;
         }
 
 
@@ -202,6 +209,7 @@ namespace AlriNo.Controls
             // A disabled button shows no pressed image and cannot toggle.
             if (m_IsDisabled == false)
             {
+                m_IsPressed = true;
                 if (Value == true)
                 {
                     SetImage(ImageOnPushed);
@@ -215,8 +223,9 @@ namespace AlriNo.Controls
 
         private void cmdButton_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            if (m_IsDisabled == false)
+            if (m_IsDisabled == false && m_IsPressed)
             {
+                m_IsPressed = false;
                 // Only m_Value flips here; m_ValueTick is left stale so the next tick raises
                 // ValueChanged.
                 m_Value = !m_Value;
@@ -277,6 +286,12 @@ namespace AlriNo.Controls
             {
                 txtButton.Text = m_Text;
             }
+            ValueChangedTimer.Start();
+        }
+
+        private void ThisControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            ValueChangedTimer.Stop();
         }
 
     }
