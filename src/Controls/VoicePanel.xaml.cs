@@ -444,12 +444,12 @@ namespace AlriNo.Controls
 
         private void SetStatusBar(StatusBar.StatusBarType type, bool show = false)
         {
-            // The mode is cleared first, so the off-thread path reads false until the marshalled
-            // call sets it again.
-            m_StatusBarDisableMode = false;
+            // The mode is cleared and set again on the UI thread only, so an off-thread call
+            // never lets an enable through while a blocking status is active.
             System.Windows.Threading.Dispatcher dispatcher = this.Dispatcher;
             if (dispatcher.CheckAccess())
             {
+                m_StatusBarDisableMode = false;
                 StatusBar.StatusBarValues status = StatusBar.SetStatusBar(m_StatusBarState, type, show);
                 m_StatusBarDisableMode = status.DisableMode;
                 this.lblStatusBar.Text = status.StatusText;

@@ -218,6 +218,10 @@ namespace AlriNo.Controls
                     {
                         m_NXPresetType = NXPresetType.Multimedia;
                     }
+                    if (m_IsLoaded)
+                    {
+                        SetPresetType(m_NXPresetType);
+                    }
                     break;
                 case APIValueType.NXAudioChannels:
                     m_NXChannelsType = (NXAudioChannelsType)APIConnector.ObjectToInt(value);
@@ -860,10 +864,10 @@ namespace AlriNo.Controls
                 // The flag is reset before recomputing. When marshalled, the outer call still runs
                 // NXDisable and SetIntroDialogMsg after the inner call has done the same, so both
                 // run twice.
-                m_StatusBarDisableMode = false;
                 Dispatcher disp = this.Dispatcher;
                 if (disp.CheckAccess())
                 {
+                    m_StatusBarDisableMode = false;
                     // StatusBar merges this change into m_StatusBarState and returns the text to
                     // show and whether the panel must be disabled.
                     StatusBar.StatusBarValues values = StatusBar.SetStatusBar(m_StatusBarState, type, show);
