@@ -103,7 +103,7 @@ namespace AlriNo.Controls
             {
                 LoadImages();
                 // Replaces the timer made in the constructor. A Start issued before Loaded runs
-                // stays on the old timer, and the new one stays stopped.
+                // carries over to the new timer, and the old one is stopped.
                 CreateValueChangedTimer();
             }
             catch (Exception ex)
@@ -116,10 +116,15 @@ namespace AlriNo.Controls
         #region Timer
         private void CreateValueChangedTimer()
         {
+            // A timer made before is stopped, and the new one runs if the old one did.
+            bool running = ValueChangedTimer != null && ValueChangedTimer.IsEnabled;
+            if (ValueChangedTimer != null)
+                ValueChangedTimer.Stop();
             ValueChangedTimer = new DispatcherTimer();
             ValueChangedTimer.Tick += new EventHandler(ValueChangedTimer_Tick);
             // Ticks every 30 ms, about 33 frames per second.
             ValueChangedTimer.Interval = new TimeSpan(0, 0, 0, 0, 30);
+            ValueChangedTimer.IsEnabled = running;
         }
 
         private void ValueChangedTimer_Tick(object sender, EventArgs e)
