@@ -88,6 +88,8 @@ namespace AlriNo.Controls
             set { cmdSwitchCamera.Disabled = value; }
         }
 
+        public bool SwitchCameraEnabled { get { return (m_MediaRecorder.SwitchCameraEnabled); } }
+
         #endregion
 
         #region Control Function
@@ -285,11 +287,17 @@ namespace AlriNo.Controls
         public void OpenPlayerAsync(RecordItem recordItem)
         {
             // OpenPlayer runs on a worker thread, and OpenPlayerAsyncCompleted is raised on that
-            // same thread. There is no try/catch here, so an exception thrown by OpenPlayer ends
-            // the thread without raising the event.
+            // same thread, also after OpenPlayer threw, so the handler still ends the open.
             Thread thread = new Thread(new ThreadStart(delegate ()
             {
+                try
+                {
                 OpenPlayer(recordItem);
+                }
+                catch (Exception ex)
+                {
+                    AppHelper.ErrorHandler(ex, true);
+                }
                 
                 if (OpenPlayerAsyncCompleted != null)
                 {

@@ -141,8 +141,8 @@ namespace AlriNo.Controls
                 case APIValueType.CaptureDeviceState:
                     m_IsCaptureDevice = AppHelper.IsCaptureDeviceAvailable(value);
                     SetStatusBar(StatusBar.StatusBarType.NoCaptureDevice, !m_IsCaptureDevice);
-                    // The camera is stopped only when it is not on.
-                    if (!recordingControl.IsCameraOn)
+                    // A running camera is stopped when its capture device is lost.
+                    if (!m_IsCaptureDevice && recordingControl.IsCameraOn)
                         recordingControl.StopCamera();
                     break;
             }
@@ -852,6 +852,8 @@ namespace AlriNo.Controls
                          cmdDelete.Disabled = disable;
                          recordingControl.SwitchCameraDisabled = disable;
                      }
+                     else
+                         recordingControl.SwitchCameraDisabled = !(recordingControl.IsCameraOn && recordingControl.SwitchCameraEnabled);
          }
          #endregion
         #region Player commands
@@ -1135,8 +1137,9 @@ namespace AlriNo.Controls
              }
 
              // This runs on whichever thread raised the event, including the call that only
-             // marshals to the dispatcher. The flag can therefore clear before the marshalled body
+             // marshals to the dispatcher. The flag is cleared on the UI thread once the marshalled body
              // has run.
+             if (this.Dispatcher.CheckAccess())
              PlayerInProcess = false;
          }
 
