@@ -109,16 +109,13 @@ namespace AlriNo.Controls
 
                     m_Dialog.Show();
 
-                    // A new handler is attached on every expand and none are removed, so each
-                    // expand adds one more repositioning call when the main window moves.
-                    mainWindow.LocationChanged += (sender, args) =>
-                    {
-                        SetDialogLocation((Window)sender);
-                    };
+                    // The handlers are removed before they are attached, so each expand leaves
+                    // one repositioning call on the main window.
+                    mainWindow.LocationChanged -= MainWindow_LocationChanged;
+                    mainWindow.LocationChanged += MainWindow_LocationChanged;
 
-                    mainWindow.StateChanged += (sender, args) =>
-                    {
-                    };
+                    mainWindow.StateChanged -= MainWindow_StateChanged;
+                    mainWindow.StateChanged += MainWindow_StateChanged;
 
                     cmdClose.Visibility = Visibility.Visible;
                     m_LatsExpended = this;
@@ -135,6 +132,15 @@ namespace AlriNo.Controls
             {
                 AppHelper.ErrorHandler(e);
             }
+        }
+
+        private void MainWindow_LocationChanged(object sender, EventArgs args)
+        {
+            SetDialogLocation((Window)sender);
+        }
+
+        private void MainWindow_StateChanged(object sender, EventArgs args)
+        {
         }
 
         private void SetDialogLocation(Window mainWindow)
