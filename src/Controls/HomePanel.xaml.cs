@@ -23,6 +23,8 @@ namespace AlriNo.Controls
         private string m_LocalDashboard = "LocalDashboard.mht";
         private string m_LocalDashboardHtml = "LocalDashboard.html";
         private string m_CacheDashboard = "CacheDashboard.mht";
+        private readonly object m_NavigateLock = new object();
+        private bool m_OnlineNavigated = false;
 
         #region Property
 
@@ -66,9 +68,9 @@ namespace AlriNo.Controls
             {
                 InitializeComponent();
 
-                // Local pages are looked up under the process working directory, not the
+                // Local pages are looked up, whatever the working directory, under the
                 // executable's folder.
-                string appfolder = Environment.CurrentDirectory + "\\" + m_LocalWebFolder;
+                string appfolder = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\" + m_LocalWebFolder;
                 string userfolder = AppHelper.GetAppDataFolder();
                 
                 if (!System.IO.Directory.Exists(userfolder))
@@ -178,7 +180,8 @@ namespace AlriNo.Controls
             try
             {
                 string source = GetLocalBrowserSource();
-                if (!string.IsNullOrEmpty(source))
+                lock (m_NavigateLock)
+                if (!string.IsNullOrEmpty(source) && !m_OnlineNavigated)
                 {
                     BrowserNavigate(source);
                 }
@@ -212,6 +215,7 @@ namespace AlriNo.Controls
 
                 if (htmlLoaded)
                 {
+                    lock (m_NavigateLock) m_OnlineNavigated = true;
                     BrowserNavigate(source);
 
                     //save the cache
@@ -311,7 +315,7 @@ namespace AlriNo.Controls
 
         /// <summary>
         /// Unsubscribes first, so the page is loaded only on the first render. The local and online
-        /// loads run on two separate threads. Either may navigate last, so a slow local load can
+        /// loads run on two separate threads. Once the online one navigates, no slow local load can
         /// replace the online page.
         /// </summary>
         private void UserControl_ContentRendered(object sender, EventArgs e)
@@ -321,9 +325,11 @@ namespace AlriNo.Controls
                 (sender as PresentationSource).ContentRendered -= UserControl_ContentRendered;
 
                 System.Threading.Thread workThread = new System.Threading.Thread(new System.Threading.ThreadStart(StartLocalBrowser));
+                workThread.IsBackground = true;
                 workThread.Start();
 
                 System.Threading.Thread workThread2 = new System.Threading.Thread(new System.Threading.ThreadStart(StartBrowser));
+                workThread2.IsBackground = true;
                 workThread2.Start();
             }
             catch (Exception ex)

@@ -54,6 +54,7 @@ namespace AlriNo.Controls
             {
                 m_Record = value;
                 LoadFromRecord(value);
+                ShowDetails(m_RecordSelected);
             }
         }
 

@@ -43,8 +43,7 @@ namespace AlriNo.Controls
         //==========================================================================================
         public void Play()
         {
-            // The timer starts before playback and is stopped only in MediaEnded, so it keeps
-            // polling after Pause or Stop.
+            // The timer starts before playback and is stopped in Pause, Stop and MediaEnded.
             m_StatusTimer.Start();
             mediaElement.Play();
         }
@@ -53,12 +52,16 @@ namespace AlriNo.Controls
         public void Pause()
         {
             mediaElement.Pause();
+            m_StatusTimer.Stop();
+            SetStatus();
         }
 
         //==========================================================================================
         public void Stop()
         {
             mediaElement.Stop();
+            m_StatusTimer.Stop();
+            SetStatus();
         }
 
         //==========================================================================================
@@ -86,11 +89,9 @@ namespace AlriNo.Controls
         //==========================================================================================
         private bool IsPlaying()
         {
-            // Playback is inferred from the position changing across a 1 ms sleep on the UI
+            // The status timer runs only from Play until Pause, Stop or the clip's end, on the UI
             // thread. A paused, stopped or unopened clip reports false.
-            TimeSpan pos = mediaElement.Position;
-            System.Threading.Thread.Sleep(1);
-            return (mediaElement.Position != pos);
+            return (m_StatusTimer.IsEnabled);
         }
 
         //==========================================================================================
