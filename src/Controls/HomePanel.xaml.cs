@@ -181,9 +181,11 @@ namespace AlriNo.Controls
             {
                 string source = GetLocalBrowserSource();
                 lock (m_NavigateLock)
-                if (!string.IsNullOrEmpty(source) && !m_OnlineNavigated)
                 {
-                    BrowserNavigate(source);
+                    if (!string.IsNullOrEmpty(source) && !m_OnlineNavigated)
+                    {
+                        BrowserNavigate(source);
+                    }
                 }
             }
             catch (Exception ex)

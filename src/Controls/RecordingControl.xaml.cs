@@ -292,7 +292,7 @@ namespace AlriNo.Controls
             {
                 try
                 {
-                OpenPlayer(recordItem);
+                    OpenPlayer(recordItem);
                 }
                 catch (Exception ex)
                 {

@@ -1137,10 +1137,10 @@ namespace AlriNo.Controls
              }
 
              // This runs on whichever thread raised the event, including the call that only
-             // marshals to the dispatcher. The flag is cleared on the UI thread once the marshalled body
-             // has run.
+             // marshals to the dispatcher. The flag is cleared on the UI thread once the marshalled
+             // body has run.
              if (this.Dispatcher.CheckAccess())
-             PlayerInProcess = false;
+                 PlayerInProcess = false;
          }
 
          private void recordingControl_ExportFileAsyncCompleted(RecordFile Record, string ToFile)
