@@ -212,8 +212,8 @@ namespace AlriNo
 
                 if (!string.IsNullOrEmpty(str))
                 {
-                    AudioInputType plusional = (AudioInputType)((int)TorritixDeviceName.TORRITIX_DEVICE_START_INDEX + offset);
-                    pairCollection.Add(plusional, str);
+                    AudioInputType deviceType = (AudioInputType)((int)TorritixDeviceName.TORRITIX_DEVICE_START_INDEX + offset);
+                    pairCollection.Add(deviceType, str);
                 }
                 offset++;
             }
