@@ -114,68 +114,68 @@ namespace AlriNo
         public static string GetStatusBarText(StatusBarType statusBarType, out bool disableMode)
         {
             disableMode = false;
-            string f = "";
+            string text = "";
             switch (statusBarType) {
             case StatusBarType.VoIPPresetLoaded:
-                f = AppHelper.GetResource("StatusBar_VoIPPresetLoaded");
+                text = AppHelper.GetResource("StatusBar_VoIPPresetLoaded");
                 break;
             case StatusBarType.UGCPresetLoaded:
-                f = AppHelper.GetResource("StatusBar_UGCPresetLoaded");
+                text = AppHelper.GetResource("StatusBar_UGCPresetLoaded");
                 break;
             case StatusBarType.BatterySaveMode:
-                f = AppHelper.GetResource("StatusBar_BatterySaveMode");
+                text = AppHelper.GetResource("StatusBar_BatterySaveMode");
                 disableMode = true;
                 break;
             case StatusBarType.SkypeCallActive:
-                f = AppHelper.GetResource("StatusBar_SkypeCallActive");
+                text = AppHelper.GetResource("StatusBar_SkypeCallActive");
                 disableMode = true;
                 break;
             case StatusBarType.NoRenderDevice:
-                f = AppHelper.GetResource("StatusBar_NoRenderDevice");
+                text = AppHelper.GetResource("StatusBar_NoRenderDevice");
                 disableMode = true;
                 break;
             case StatusBarType.HeadphonesNotConnected:
-                f = AppHelper.GetResource("StatusBar_HeadphonesNotConnected");
+                text = AppHelper.GetResource("StatusBar_HeadphonesNotConnected");
                 disableMode = true;
                 break;
             case StatusBarType.TrackerNoCamera:
-                f = AppHelper.GetResource("StatusBar_TrackerNoCamera");
+                text = AppHelper.GetResource("StatusBar_TrackerNoCamera");
                 disableMode = true;
                 break;
             case StatusBarType.WorldFacingCamera:
-                f = AppHelper.GetResource("StatusBar_WorldFacingCamera");
+                text = AppHelper.GetResource("StatusBar_WorldFacingCamera");
                 disableMode = true;
                 break;
             case StatusBarType.DeviceNotProcessing:
-                f = AppHelper.GetResource("StatusBar_DeviceNotProcessing");
+                text = AppHelper.GetResource("StatusBar_DeviceNotProcessing");
                 disableMode = true;
                 break;
             case StatusBarType.NoCaptureDevice:
-                f = AppHelper.GetResource("StatusBar_NoCaptureDevice");
+                text = AppHelper.GetResource("StatusBar_NoCaptureDevice");
                 disableMode = true;
                 break;
             case StatusBarType.RecordingIsActive:
-                f = AppHelper.GetResource("StatusBar_RecordingIsActive");
+                text = AppHelper.GetResource("StatusBar_RecordingIsActive");
                 break;
             case StatusBarType.LowSystemResources:
-                f = AppHelper.GetResource("StatusBar_LowSystemResourcesMode");
+                text = AppHelper.GetResource("StatusBar_LowSystemResourcesMode");
                 disableMode = true;
                 break;
             case StatusBarType.ReduceNoiseReviveDisableByNx:
-                f = AppHelper.GetResource("StatusBar_ReduceNoiseReviveDisableByNx");
+                text = AppHelper.GetResource("StatusBar_ReduceNoiseReviveDisableByNx");
                 break;
             case StatusBarType.ReduceNoiseReviveDisableByDimension:
-                f = AppHelper.GetResource("StatusBar_ReduceNoiseReviveDisableByDimension");
+                text = AppHelper.GetResource("StatusBar_ReduceNoiseReviveDisableByDimension");
                 break;
             case StatusBarType.DimensionHeadphonesNotConnected:
-                f = AppHelper.GetResource("StatusBar_DimensionHeadphonesNotConnected");
+                text = AppHelper.GetResource("StatusBar_DimensionHeadphonesNotConnected");
                 disableMode = true;
                 break;
             case StatusBarType.OffloadStateActive:
-                f = AppHelper.GetResource("AudioPanel_ReviveDisabledByBatteryPower");
+                text = AppHelper.GetResource("AudioPanel_ReviveDisabledByBatteryPower");
                 break;
             }
-            return f;
+            return text;
         }
     }
 }
