@@ -76,8 +76,6 @@ namespace AlriNo
         public static void ShowTempStatusBar(Dictionary<StatusBarType, bool> statusBarState, StatusBarType type, AccessText statusControl)
         {
             try {
-                var oldstatus = (string)statusControl.Text;
-
                     // Work runs off the UI thread so the 5-second sleep does not block it. Text
                     // changes are marshalled back through the control's Dispatcher.
                     Task.Factory.StartNew(() => {
