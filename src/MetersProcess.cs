@@ -74,7 +74,7 @@ namespace AlriNo
             }
         }
 
-        void OUpdateMeterValues(APIMeterValueType type)
+        void OnUpdateMeterValues(APIMeterValueType type)
         {
             if (UpdateMeterValues != null)
             {
@@ -99,7 +99,7 @@ namespace AlriNo
                     if (m_Resumed || APIConnector.ValueToBool(value))
                     { 
                         m_Resumed = false;
-                        OUpdateMeterValues(m_MeterValue);
+                        OnUpdateMeterValues(m_MeterValue);
                     }
                 }
             }
