@@ -131,11 +131,11 @@ namespace AlriNo
         /// Native parameter-change callback. Ids that map to NotSet are dropped. Exceptions are
         /// caught here so they never unwind into native code.
         /// </summary>
-        private static void WAVES_CALLBACK_PARAMETER_CHANGED(uint nFuture, double dFuture, IntPtr pUserData)
+        private static void WAVES_CALLBACK_PARAMETER_CHANGED(uint nParameter, double dValue, IntPtr pUserData)
         {
             try
             {
-                APIValueType parameter = APIConnector.UIntType(nFuture);
+                APIValueType parameter = APIConnector.UIntType(nParameter);
                 if (parameter != APIValueType.NotSet)
                 {
                     // Recovers the ControlLayer that Initialize stored in CallBackData; the type
@@ -146,7 +146,7 @@ namespace AlriNo
                         WavesFXAPI.CallBackData data = (WavesFXAPI.CallBackData)handleUserData;
                         if (data.data.GetType() == typeof(ControlLayer))
                         {
-                            ((ControlLayer)data.data).OnValueCallbackFromAPIToLayer(parameter, dFuture);
+                            ((ControlLayer)data.data).OnValueCallbackFromAPIToLayer(parameter, dValue);
                         }
                     }
                 }

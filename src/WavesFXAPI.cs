@@ -68,7 +68,7 @@ namespace AlriNo
         /// every callback.
         /// </summary>
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        public delegate void WAVES_CALLBACK_PARAMETER_CHANGED_Delegate(uint nFuture, double dFuture, IntPtr pUserData);
+        public delegate void WAVES_CALLBACK_PARAMETER_CHANGED_Delegate(uint nParameter, double dValue, IntPtr pUserData);
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         public delegate void WAVES_CALLBACK_PRESET_CHANGED_Delegate(int nOutputMode, int nSoundMode, IntPtr pUserData);
