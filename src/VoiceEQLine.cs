@@ -134,8 +134,8 @@ namespace AlriNo
         {
             float Frequency = 0;
             float Gain = 50 + ofset;
-            int Direction = 1;
-            int Direction2 = 1;
+            int FrequencyDirection = 1;
+            int GainDirection = 1;
             Random rand = new Random();
 
             float[] floatArray = new float[400];
@@ -153,30 +153,30 @@ namespace AlriNo
                     floatArray[i + 1] = Gain;
                 }
 
-                Frequency += (float)(.5 * Direction);
-                Gain += (float)(.5 * Direction2) + ofset;
+                Frequency += (float)(.5 * FrequencyDirection);
+                Gain += (float)(.5 * GainDirection) + ofset;
 
                 if (Frequency < 0)
                 {
                     Frequency = 0;
-                    Direction = 1;
+                    FrequencyDirection = 1;
                 }
 
                 if (Frequency > 100)
                 {
                     Frequency = 100;
-                    Direction = -1;
+                    FrequencyDirection = -1;
                 }
 
                 if (Gain < 0) 
                 {
                     Gain = 0;
-                    Direction2 = 1;
+                    GainDirection = 1;
                 }
                 if (Gain > 100)
                 {
                     Gain = 100f;
-                    Direction2 = -1;
+                    GainDirection = -1;
                 }
 
                 i = i + 2;
