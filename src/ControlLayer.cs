@@ -223,7 +223,7 @@ namespace AlriNo
             if (m_WFXHandle != IntPtr.Zero)
             {
                 uint type = APIConnector.TypeToUInt(parameter);
-                readSucceeded = WavesFXAPI.WavesFX_GetParameter(m_WFXHandle, (uint)type, out value);
+                readSucceeded = WavesFXAPI.WavesFX_GetParameter(m_WFXHandle, type, out value);
             }
             if (readSucceeded == false)
             {

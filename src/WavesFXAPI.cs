@@ -206,7 +206,7 @@ namespace AlriNo
             Delegate procToCall = GetProcedureToCall("WavesFX_Initialize", typeof(WavesFX_Initialize_Delegate));
             if ("" == strConenction)
                 strConenction = MAXXAUDIO_INITIALIZATION;
-            return (IntPtr)((WavesFX_Initialize_Delegate)procToCall)(strConenction, 0, "");
+            return ((WavesFX_Initialize_Delegate)procToCall)(strConenction, 0, "");
         }
 
         public static bool WavesFX_RegisterChangeNotification(IntPtr wfx, WAVES_CALLBACK_PARAMETER_CHANGED_Delegate fnToCall, CallBackData userData)
@@ -222,7 +222,7 @@ namespace AlriNo
             Marshal.StructureToPtr(userData, userDataPtr, false);
             mUserData.Add(userDataPtr);
             // nFuture is always passed as 0 here.
-            return (bool)((WavesFX_RegisterChangeNotification_Delegate)procToCall)(wfx, 0, mProc_Callback, userDataPtr);
+            return ((WavesFX_RegisterChangeNotification_Delegate)procToCall)(wfx, 0, mProc_Callback, userDataPtr);
         }
 
         public static bool WavesFX_Preset_RegisterChangeNotification(IntPtr wfx, WAVES_CALLBACK_PRESET_CHANGED_Delegate fnToCall, CallBackData userData)
@@ -234,7 +234,7 @@ namespace AlriNo
             userDataPtr = Marshal.AllocHGlobal(Marshal.SizeOf(userData));
             Marshal.StructureToPtr(userData, userDataPtr, false);
             mUserData.Add(userDataPtr);
-            return (bool)((WavesFX_Preset_RegisterChangeNotification_Delegate)procToCall)(wfx, mProc_Callback_Preset, userDataPtr);
+            return ((WavesFX_Preset_RegisterChangeNotification_Delegate)procToCall)(wfx, mProc_Callback_Preset, userDataPtr);
         }
 
         /// <summary>
