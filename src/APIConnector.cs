@@ -82,7 +82,7 @@ namespace AlriNo
                 int interval = RegProperties.MetersProcessInterval;
                 if (interval == 0)
                 {
-                    interval = 30;
+                    interval = m_MetersProcessDefaultInterval;
                 }
                 return interval;
             }
