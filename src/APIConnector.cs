@@ -658,7 +658,7 @@ namespace AlriNo
         {
             // Below one hour the format is mm:ss, so 90 seconds of ticks gives "01:30".
             // Out-of-range ticks give "00:00". Days beyond the first are dropped.
-            string text = "00:00"; ;
+            string text = "00:00";
             if (ticks >= DateTime.MinValue.Ticks && ticks <= DateTime.MaxValue.Ticks)
             {
                 DateTime dt = new DateTime(ticks);
