@@ -816,11 +816,10 @@ namespace AlriNo
         /// <summary>
         /// Callback from API values.
         /// </summary>
-        private static void WavesAPI_ValueCallbackFromAPIToLayer(APIValueType parameter, double value)
+        private static void WavesAPI_ValueCallbackFromAPIToLayer(APIValueType type, double value)
         {
             // NotSet marks a preset change, and every control is reloaded; a real parameter
             // updates only its own controls and raises APIValueChanged.
-            APIValueType type = (APIValueType)parameter;
             if (type != APIValueType.NotSet)
             {
                 SetGUIControlFromAPIValue(type, value);
