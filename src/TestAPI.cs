@@ -266,7 +266,7 @@ namespace AlriNo
         /// </summary>
         public bool GetChunk(uint parameter, IntPtr pBuffer, ref ulong size)
         {
-            ChunkValueType pa = (ChunkValueType)(int)parameter;
+            ChunkValueType pa = (ChunkValueType)parameter;
             if (pa == ChunkValueType.GetFileMetaDataList) {
                 RecordFiles rf;
                 if (m_RecordsList == null) {
