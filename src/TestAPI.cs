@@ -162,10 +162,10 @@ namespace AlriNo
         {
             if (buffer != null) {
                 string name = "";
-                // Modes 40 to 99 map to AudioInputType by value, since -40 + 40 cancels out. Mode
+                // Modes 40 to 99 map to the AudioInputType of the same value. Mode
                 // 100 is "Custom Device". Any other mode appends "".
                 if (nOutputMode >= 40 && nOutputMode <= 99) { //40-99 render devices
-                    name = ((AudioInputType)(nOutputMode - 40 + 40)).ToString();
+                    name = ((AudioInputType)nOutputMode).ToString();
                 }
                 else if (nOutputMode == 100) { //custom device
                     name = "Custom Device";
