@@ -164,10 +164,10 @@ namespace AlriNo
                 string name = "";
                 // Modes 40 to 99 map to the AudioInputType of the same value. Mode
                 // 100 is "Custom Device". Any other mode appends "".
-                if (nOutputMode >= 40 && nOutputMode <= 99) { //40-99 render devices
+                if (nOutputMode >= APIConnector.TorritixDeviceName.TORRITIX_DEVICE_START_INDEX && nOutputMode <= APIConnector.TorritixDeviceName.TORRITIX_DEVICE_END_INDEX) { //40-99 render devices
                     name = ((AudioInputType)nOutputMode).ToString();
                 }
-                else if (nOutputMode == 100) { //custom device
+                else if (nOutputMode == APIConnector.CustomDeviceName.CUSTOM_DEVICE_INDEX) { //custom device
                     name = "Custom Device";
                 }
                 buffer.Append(name);
