@@ -82,7 +82,7 @@ namespace AlriNo
                 int interval = RegProperties.MetersProcessInterval;
                 if (interval == 0)
                 {
-                    interval = 30;
+                    interval = m_MetersProcessDefaultInterval;
                 }
                 return interval;
             }
@@ -212,8 +212,8 @@ namespace AlriNo
 
                 if (!string.IsNullOrEmpty(str))
                 {
-                    AudioInputType plusional = (AudioInputType)((int)TorritixDeviceName.TORRITIX_DEVICE_START_INDEX + offset);
-                    pairCollection.Add(plusional, str);
+                    AudioInputType deviceType = (AudioInputType)((int)TorritixDeviceName.TORRITIX_DEVICE_START_INDEX + offset);
+                    pairCollection.Add(deviceType, str);
                 }
                 offset++;
             }
@@ -658,7 +658,7 @@ namespace AlriNo
         {
             // Below one hour the format is mm:ss, so 90 seconds of ticks gives "01:30".
             // Out-of-range ticks give "00:00". Days beyond the first are dropped.
-            string text = "00:00"; ;
+            string text = "00:00";
             if (ticks >= DateTime.MinValue.Ticks && ticks <= DateTime.MaxValue.Ticks)
             {
                 DateTime dt = new DateTime(ticks);
@@ -816,11 +816,10 @@ namespace AlriNo
         /// <summary>
         /// Callback from API values.
         /// </summary>
-        private static void WavesAPI_ValueCallbackFromAPIToLayer(APIValueType parameter, double value)
+        private static void WavesAPI_ValueCallbackFromAPIToLayer(APIValueType type, double value)
         {
             // NotSet marks a preset change, and every control is reloaded; a real parameter
             // updates only its own controls and raises APIValueChanged.
-            APIValueType type = (APIValueType)parameter;
             if (type != APIValueType.NotSet)
             {
                 SetGUIControlFromAPIValue(type, value);

@@ -162,12 +162,12 @@ namespace AlriNo
         {
             if (buffer != null) {
                 string name = "";
-                // Modes 40 to 99 map to AudioInputType by value, since -40 + 40 cancels out. Mode
+                // Modes 40 to 99 map to the AudioInputType of the same value. Mode
                 // 100 is "Custom Device". Any other mode appends "".
-                if (nOutputMode >= 40 && nOutputMode <= 99) { //40-99 render devices
-                    name = ((AudioInputType)(nOutputMode - 40 + 40)).ToString();
+                if (nOutputMode >= APIConnector.TorritixDeviceName.TORRITIX_DEVICE_START_INDEX && nOutputMode <= APIConnector.TorritixDeviceName.TORRITIX_DEVICE_END_INDEX) { //40-99 render devices
+                    name = ((AudioInputType)nOutputMode).ToString();
                 }
-                else if (nOutputMode == 100) { //custom device
+                else if (nOutputMode == APIConnector.CustomDeviceName.CUSTOM_DEVICE_INDEX) { //custom device
                     name = "Custom Device";
                 }
                 buffer.Append(name);
@@ -266,7 +266,7 @@ namespace AlriNo
         /// </summary>
         public bool GetChunk(uint parameter, IntPtr pBuffer, ref ulong size)
         {
-            ChunkValueType pa = (ChunkValueType)(int)parameter;
+            ChunkValueType pa = (ChunkValueType)parameter;
             if (pa == ChunkValueType.GetFileMetaDataList) {
                 RecordFiles rf;
                 if (m_RecordsList == null) {
