@@ -570,9 +570,9 @@ namespace AlriNo
             // For example, 3725 seconds gives 3725 % 60 = 5 seconds and 62 minutes, shown as
             // "01:02:05". Hours are not wrapped at 24.
             long second = totalSecond % 60;
-            long minute2 = totalSecond / 60;
-            long minute = minute2 % 60;
-            long hours = minute2 / 60;
+            long totalMinutes = totalSecond / 60;
+            long minute = totalMinutes % 60;
+            long hours = totalMinutes / 60;
             return String.Format("{0:D2}:{1:D2}:{2:D2}", hours, minute, second);
         }
 
