@@ -308,16 +308,16 @@ namespace AlriNo
                 {
                     if (component is FrameworkElement)
                     {
-                        var componentAsUserControl = component as FrameworkElement;
+                        var componentAsElement = component as FrameworkElement;
                         // Auto (NaN) and zero sizes are left alone, since multiplying them would
                         // have no meaning.
-                        if (componentAsUserControl.Width > 0) componentAsUserControl.Width *= resolution;
-                        if (componentAsUserControl.Height > 0) componentAsUserControl.Height *= resolution;
-                        componentAsUserControl.Margin = new Thickness(
-                            componentAsUserControl.Margin.Left * resolution,
-                            componentAsUserControl.Margin.Top * resolution,
-                            componentAsUserControl.Margin.Right * resolution,
-                            componentAsUserControl.Margin.Bottom * resolution);
+                        if (componentAsElement.Width > 0) componentAsElement.Width *= resolution;
+                        if (componentAsElement.Height > 0) componentAsElement.Height *= resolution;
+                        componentAsElement.Margin = new Thickness(
+                            componentAsElement.Margin.Left * resolution,
+                            componentAsElement.Margin.Top * resolution,
+                            componentAsElement.Margin.Right * resolution,
+                            componentAsElement.Margin.Bottom * resolution);
 
                         // Exact type matching is used, so subclasses of these controls get only
                         // size and margin scaling, not font or padding scaling.
