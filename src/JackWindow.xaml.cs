@@ -240,10 +240,10 @@ namespace AlriNo
                     }
 
                     bool hpDevice = JackCommon.IsDeviceType(m_JackDevices, JackSenseDeviceType.DTHeadphone);
-                    bool lsDevice = JackCommon.IsDeviceType(m_JackDevices, JackSenseDeviceType.DTHeadset);
+                    bool hsDevice = JackCommon.IsDeviceType(m_JackDevices, JackSenseDeviceType.DTHeadset);
                     // If only one of headphones and headset is supported, the other radio button
                     // and the "/" separator are hidden, so one option is left.
-                    if (!lsDevice && !hpDevice)
+                    if (!hsDevice && !hpDevice)
                     {
                         HeadphoneHeadset.Visibility = System.Windows.Visibility.Hidden;
                     }
@@ -252,7 +252,7 @@ namespace AlriNo
                         radioHeadphones.Visibility = System.Windows.Visibility.Hidden;
                         lblHeadset.Visibility = System.Windows.Visibility.Hidden;
                     }
-                    else if (!lsDevice)
+                    else if (!hsDevice)
                     {
                         radioHeadset.Visibility = System.Windows.Visibility.Hidden;
                         lblHeadset.Visibility = System.Windows.Visibility.Hidden;
@@ -942,8 +942,8 @@ namespace AlriNo
         {
             bool isChanged = false;
             MaxxAudioDeviceType deviceType = AudioPresets.GetSavedPresetsDeviceType(audioInput);
-            int indexModified = AudioPreset.GetLastPreset(deviceType);
-            int index = indexModified;
+            int lastPreset = AudioPreset.GetLastPreset(deviceType);
+            int index = lastPreset;
             switch (deviceType)
             {
                 case MaxxAudioDeviceType.AudioDevice_Headphones:
@@ -959,7 +959,7 @@ namespace AlriNo
                     break;
             }
 
-            if (audioInput != m_AudioInput || indexModified != index)
+            if (audioInput != m_AudioInput || lastPreset != index)
             {
                 isChanged = true;
             }
