@@ -139,19 +139,19 @@ namespace AlriNo {
                         DTExternalSpeakers.Visibility = System.Windows.Visibility.Hidden;
                     }
 
-                    bool bIsHeadphoneMedium = JackCommon.IsDeviceType(m_JackDevices, JackSenseDeviceType.DTHeadphone);
-                    bool bIsHeadsetMedium = JackCommon.IsDeviceType(m_JackDevices, JackSenseDeviceType.DTHeadset);
+                    bool bIsHeadphone = JackCommon.IsDeviceType(m_JackDevices, JackSenseDeviceType.DTHeadphone);
+                    bool bIsHeadset = JackCommon.IsDeviceType(m_JackDevices, JackSenseDeviceType.DTHeadset);
 
                     // When only one of headphones and headset is supported, only that radio stays
                     // shown, and the label between them is hidden.
-                    if (!bIsHeadsetMedium && !bIsHeadphoneMedium) {
+                    if (!bIsHeadset && !bIsHeadphone) {
                         HeadphoneHeadset.Visibility = System.Windows.Visibility.Hidden;
                     }
-                    else if (!bIsHeadphoneMedium) {
+                    else if (!bIsHeadphone) {
                         radioHeadphones.Visibility = System.Windows.Visibility.Hidden;
                         lblHeadset.Visibility = System.Windows.Visibility.Hidden;
                     }
-                    else if (!bIsHeadsetMedium) {
+                    else if (!bIsHeadset) {
                         radioHeadset.Visibility = System.Windows.Visibility.Hidden;
                         lblHeadset.Visibility = System.Windows.Visibility.Hidden;
                     }
@@ -166,7 +166,7 @@ namespace AlriNo {
 
         private void FixWindowHeight()
         {
-            int visbilityCount = 0;
+            int hiddenCount = 0;
             
             if(m_DeviceItemHeight == 0 && listDevices.Items.Count > 0)
             {
@@ -184,13 +184,13 @@ namespace AlriNo {
                 if(item.Visibility == System.Windows.Visibility.Hidden)
                 {
                     listDevices.Items.RemoveAt(i);
-                    visbilityCount++;
+                    hiddenCount++;
                 }
             }
 
             // Each removed row gives back one measured item height; e.g. 2 hidden rows at 50 px
             // shrink both the list and the window by 100 px.
-            double allBlank = m_DeviceItemHeight * visbilityCount;
+            double allBlank = m_DeviceItemHeight * hiddenCount;
 
 
             listDevices.Height -= allBlank;
