@@ -324,9 +324,9 @@ namespace AlriNo
                 }
 
                 string strMutex = "";
-                bool bJackMutex = false;
+                bool bMutexCreated = false;
                 bool bExistProcess = false;
-                bool bSetJackIndex = false;
+                bool bJackMutexCreated = false;
 
                 // Mode precedence is jack, then test, then the default GUI.
                 if (bJackFlag)
@@ -348,17 +348,17 @@ namespace AlriNo
                 {
                     // createdNew is true only for the first instance of this mode. Ownership is
                     // granted only in that case.
-                    m_Mutex = new Mutex(true, strMutex, out bJackMutex);
+                    m_Mutex = new Mutex(true, strMutex, out bMutexCreated);
                 }
 
                 if (bJackFlag && (iJackIndex != -1) && (closeFlag == false))
                 {
                     strMutex += String.Format(" - {0:d}", iJackIndex);
-                    m_JackMutex = new Mutex(true, strMutex, out bSetJackIndex);
+                    m_JackMutex = new Mutex(true, strMutex, out bJackMutexCreated);
                 }
 
                 // if another maxxaudio process is running, shut it down
-                if ((iJackIndex == -1 && !bJackMutex) || (iJackIndex != -1 && !bSetJackIndex && !closeFlag))
+                if ((iJackIndex == -1 && !bMutexCreated) || (iJackIndex != -1 && !bJackMutexCreated && !closeFlag))
                 {
                     Application.Current.Shutdown();
                     m_AppIsAlreadyRunning = true;
