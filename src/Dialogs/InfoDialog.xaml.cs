@@ -30,10 +30,10 @@ namespace AlriNo.Dialogs
             }
         }
 
-        public InfoDialog(string question)
+        public InfoDialog(string info)
         {
             InitializeComponent();
-            lblInfo.Content = question;
+            lblInfo.Content = info;
         }
         #endregion
 
