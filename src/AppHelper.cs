@@ -535,7 +535,7 @@ namespace AlriNo
             if (resource != null)
             {
                 // Literal backslash-n sequences stored in resource text become real line breaks.
-                return resource.ToString().ToString().Replace(@"\n", "\n");
+                return resource.ToString().Replace(@"\n", "\n");
             }
             return "";
         }
