@@ -465,7 +465,7 @@ namespace AlriNo
                         // count is 5, so the second device (offset 1) maps to 6.
                         // The saved index carries the same offset, so a device entry lies below
                         // ExternalSpeakerCount plus the device count.
-                        if (RegProperties.AudioLastTorritixSpeakersPreset < AudioPresets.ExternalSpeakerCount + (int)APIConnector.GetTorritixOutputDevice().Count)
+                        if (RegProperties.AudioLastTorritixSpeakersPreset < AudioPresets.ExternalSpeakerCount + APIConnector.GetTorritixOutputDevice().Count)
                             index = inputType - (AudioInputType)APIConnector.TorritixDeviceName.TORRITIX_DEVICE_START_INDEX + AudioPresets.ExternalSpeakerCount;
                         break;
 
