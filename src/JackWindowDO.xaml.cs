@@ -350,10 +350,9 @@ namespace AlriNo {
         private void LoadComboBox(MaxxAudioDeviceType deviceType, ComboBox comboBox, int defaultIndex, bool clearComboBox)
         {
             int savedIndex = m_AudioPresets.LoadComboBox(deviceType, comboBox, clearComboBox);
-            bool isComboBoxEmpty = clearComboBox;
             // Determine whether set selected index of combo box for internal speakers
             if ((deviceType != MaxxAudioDeviceType.AudioDevice_TorritixSpkrs)
-                || isComboBoxEmpty
+                || clearComboBox
                 || RegProperties.AudioLastExternalSpkrsPreset == RegProperties.AudioLastTorritixSpeakersPreset)
             {
                 SetComboBoxSelectedIndex(comboBox, savedIndex);
