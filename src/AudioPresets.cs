@@ -100,8 +100,7 @@ namespace AlriNo
             if (obj != null && obj.GetType() == this.GetType()) {
                 // variant of deserialiazing from registry
                 var myData = obj as AudioPresets;
-                List<AudioPreset> presets = myData.Presets;
-                this.Presets = presets;
+                this.Presets = myData.Presets;
             }
         }
 
