@@ -375,8 +375,8 @@ namespace AlriNo
                         case AudioInputType.InternalSpeakers:
                             break;
                         default:
-                            if ((int)audioInput >= 40
-                                && (int)audioInput <= 59)
+                            if (audioInput >= AudioInputType.TorritixSpeakers1
+                                && audioInput <= AudioInputType.TorritixSpeakers20)
                             {
                                 lviDevice = JackCommon.GetListViewItemByName(listDevices, DTExternalSpeakers.Name);
                                 // Values 40 to 59 are external speaker presets taken by their
@@ -384,7 +384,7 @@ namespace AlriNo
                                 // loaded into the same combo box first, the offset is moved past
                                 // them. For example, with 3 standard presets, value 41 selects
                                 // combo index 1 + 3 = 4.
-                                indexExternl = (int)audioInput - 40;
+                                indexExternl = audioInput - AudioInputType.TorritixSpeakers1;
                                 if (JackCommon.IsExternalSpeakerType(m_JackDevices) && !JackCommon.IsSupportSurroundDeviceType(m_JackDevices))
                                 {
                                     indexExternl += AudioPresets.ExternalSpeakerCount;
@@ -733,7 +733,7 @@ namespace AlriNo
                                 // positions at or after ExternalSpeakerCount map back to the
                                 // 40-based range. For example, with 3 standard presets, index 4
                                 // becomes 40 + 1 = 41.
-                                audioInput = (AudioInputType)(40 + (listExternalSpeakers.SelectedIndex - AudioPresets.ExternalSpeakerCount));
+                                audioInput = AudioInputType.TorritixSpeakers1 + (listExternalSpeakers.SelectedIndex - AudioPresets.ExternalSpeakerCount);
                             }
                             break;
                         case "DTSurroundSpeakers":

@@ -258,9 +258,9 @@ namespace AlriNo {
                             // Values 40 to 59 select external speaker presets by offset from 40.
                             // When a separate external speaker group is loaded ahead of them in
                             // the same combo box, the index moves past that group.
-                            if ((int)audioInput >= 40 && (int)audioInput <= 59) {
+                            if (audioInput >= AudioInputType.TorritixSpeakers1 && audioInput <= AudioInputType.TorritixSpeakers20) {
                                 setItem = JackCommon.GetListViewItemByName(listDevices, DTExternalSpeakers.Name);
-                                speakerIndex = (int)audioInput - 40;
+                                speakerIndex = audioInput - AudioInputType.TorritixSpeakers1;
                                 if (JackCommon.IsExternalSpeakerType(m_JackDevices) && !JackCommon.IsSupportSurroundDeviceType(m_JackDevices)) {
                                     speakerIndex += AudioPresets.ExternalSpeakerCount;
                                 }
@@ -560,7 +560,7 @@ namespace AlriNo {
                                     // index minus the leading external speaker entries, plus 40.
                                     // For example, with 3 leading entries, index 5 gives input
                                     // type 42.
-                                    processInputType = (AudioInputType)(40 + listExternalSpeakers.SelectedIndex - AudioPresets.ExternalSpeakerCount);
+                                    processInputType = AudioInputType.TorritixSpeakers1 + listExternalSpeakers.SelectedIndex - AudioPresets.ExternalSpeakerCount;
                                 }
                             }
                             break;
