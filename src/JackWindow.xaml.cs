@@ -919,7 +919,7 @@ namespace AlriNo
                         if (sizeIndex <= 2)
                             item.AudioInputType = inputType;
                         else
-                            item.AudioInputType = (int)typeBase + (item.AudioInputType - 12);
+                            item.AudioInputType = (int)typeBase + (item.AudioInputType - (int)AudioInputType.SurroundFrontSmall);
                     }
                 }
             }
