@@ -329,11 +329,11 @@ namespace AlriNo {
                 }
 
                 m_AudioPresets.Load();
-                LoadComboBox(MaxxAudioDeviceType.AudioDevice_Headphones, listHeadphones, 1, true);
+                LoadComboBox(MaxxAudioDeviceType.AudioDevice_Headphones, listHeadphones, AudioPresets.Medium, true);
 
                 if (JackCommon.IsExternalSpeakerType(m_JackDevices) && !JackCommon.IsSupportSurroundDeviceType(m_JackDevices))
                 {
-                    LoadComboBox(MaxxAudioDeviceType.AudioDevice_ExternalSpkrs, listExternalSpeakers, 1, true);
+                    LoadComboBox(MaxxAudioDeviceType.AudioDevice_ExternalSpkrs, listExternalSpeakers, AudioPresets.Medium, true);
                 }
 
                 // The second group is appended to the same combo box. It clears the box only when
