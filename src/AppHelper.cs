@@ -425,9 +425,8 @@ namespace AlriNo
                 if (component.GetType() == typeof(Grid))
                 {
                     Grid currentGrid = ((Grid)component);
-                    foreach (var def in currentGrid.ColumnDefinitions)
+                    foreach (var column in currentGrid.ColumnDefinitions)
                     {
-                        ColumnDefinition column = def as ColumnDefinition;
                         // Values of 1 or less are skipped, so star-sized "*" columns keep their
                         // ratio. Auto columns are skipped too.
                         // Star columns of any weight, such as "2*", are skipped as well: only pixel
