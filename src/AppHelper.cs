@@ -308,16 +308,16 @@ namespace AlriNo
                 {
                     if (component is FrameworkElement)
                     {
-                        var componentAsUserControl = component as FrameworkElement;
+                        var componentAsElement = component as FrameworkElement;
                         // Auto (NaN) and zero sizes are left alone, since multiplying them would
                         // have no meaning.
-                        if (componentAsUserControl.Width > 0) componentAsUserControl.Width *= resolution;
-                        if (componentAsUserControl.Height > 0) componentAsUserControl.Height *= resolution;
-                        componentAsUserControl.Margin = new Thickness(
-                            componentAsUserControl.Margin.Left * resolution,
-                            componentAsUserControl.Margin.Top * resolution,
-                            componentAsUserControl.Margin.Right * resolution,
-                            componentAsUserControl.Margin.Bottom * resolution);
+                        if (componentAsElement.Width > 0) componentAsElement.Width *= resolution;
+                        if (componentAsElement.Height > 0) componentAsElement.Height *= resolution;
+                        componentAsElement.Margin = new Thickness(
+                            componentAsElement.Margin.Left * resolution,
+                            componentAsElement.Margin.Top * resolution,
+                            componentAsElement.Margin.Right * resolution,
+                            componentAsElement.Margin.Bottom * resolution);
 
                         // Exact type matching is used, so subclasses of these controls get only
                         // size and margin scaling, not font or padding scaling.
@@ -425,9 +425,8 @@ namespace AlriNo
                 if (component.GetType() == typeof(Grid))
                 {
                     Grid currentGrid = ((Grid)component);
-                    foreach (var def in currentGrid.ColumnDefinitions)
+                    foreach (var column in currentGrid.ColumnDefinitions)
                     {
-                        ColumnDefinition column = def as ColumnDefinition;
                         // Values of 1 or less are skipped, so star-sized "*" columns keep their
                         // ratio. Auto columns are skipped too.
                         // Star columns of any weight, such as "2*", are skipped as well: only pixel
@@ -535,7 +534,7 @@ namespace AlriNo
             if (resource != null)
             {
                 // Literal backslash-n sequences stored in resource text become real line breaks.
-                return resource.ToString().ToString().Replace(@"\n", "\n");
+                return resource.ToString().Replace(@"\n", "\n");
             }
             return "";
         }
@@ -570,9 +569,9 @@ namespace AlriNo
             // For example, 3725 seconds gives 3725 % 60 = 5 seconds and 62 minutes, shown as
             // "01:02:05". Hours are not wrapped at 24.
             long second = totalSecond % 60;
-            long minute2 = totalSecond / 60;
-            long minute = minute2 % 60;
-            long hours = minute2 / 60;
+            long totalMinutes = totalSecond / 60;
+            long minute = totalMinutes % 60;
+            long hours = totalMinutes / 60;
             return String.Format("{0:D2}:{1:D2}:{2:D2}", hours, minute, second);
         }
 

@@ -240,10 +240,10 @@ namespace AlriNo
                     }
 
                     bool hpDevice = JackCommon.IsDeviceType(m_JackDevices, JackSenseDeviceType.DTHeadphone);
-                    bool lsDevice = JackCommon.IsDeviceType(m_JackDevices, JackSenseDeviceType.DTHeadset);
+                    bool hsDevice = JackCommon.IsDeviceType(m_JackDevices, JackSenseDeviceType.DTHeadset);
                     // If only one of headphones and headset is supported, the other radio button
                     // and the "/" separator are hidden, so one option is left.
-                    if (!lsDevice && !hpDevice)
+                    if (!hsDevice && !hpDevice)
                     {
                         HeadphoneHeadset.Visibility = System.Windows.Visibility.Hidden;
                     }
@@ -252,7 +252,7 @@ namespace AlriNo
                         radioHeadphones.Visibility = System.Windows.Visibility.Hidden;
                         lblHeadset.Visibility = System.Windows.Visibility.Hidden;
                     }
-                    else if (!lsDevice)
+                    else if (!hsDevice)
                     {
                         radioHeadset.Visibility = System.Windows.Visibility.Hidden;
                         lblHeadset.Visibility = System.Windows.Visibility.Hidden;
@@ -375,8 +375,8 @@ namespace AlriNo
                         case AudioInputType.InternalSpeakers:
                             break;
                         default:
-                            if ((int)audioInput >= 40
-                                && (int)audioInput <= 59)
+                            if (audioInput >= AudioInputType.TorritixSpeakers1
+                                && audioInput <= AudioInputType.TorritixSpeakers20)
                             {
                                 lviDevice = JackCommon.GetListViewItemByName(listDevices, DTExternalSpeakers.Name);
                                 // Values 40 to 59 are external speaker presets taken by their
@@ -384,7 +384,7 @@ namespace AlriNo
                                 // loaded into the same combo box first, the offset is moved past
                                 // them. For example, with 3 standard presets, value 41 selects
                                 // combo index 1 + 3 = 4.
-                                indexExternl = (int)audioInput - 40;
+                                indexExternl = audioInput - AudioInputType.TorritixSpeakers1;
                                 if (JackCommon.IsExternalSpeakerType(m_JackDevices) && !JackCommon.IsSupportSurroundDeviceType(m_JackDevices))
                                 {
                                     indexExternl += AudioPresets.ExternalSpeakerCount;
@@ -733,7 +733,7 @@ namespace AlriNo
                                 // positions at or after ExternalSpeakerCount map back to the
                                 // 40-based range. For example, with 3 standard presets, index 4
                                 // becomes 40 + 1 = 41.
-                                audioInput = (AudioInputType)(40 + (listExternalSpeakers.SelectedIndex - AudioPresets.ExternalSpeakerCount));
+                                audioInput = AudioInputType.TorritixSpeakers1 + (listExternalSpeakers.SelectedIndex - AudioPresets.ExternalSpeakerCount);
                             }
                             break;
                         case "DTSurroundSpeakers":
@@ -919,7 +919,7 @@ namespace AlriNo
                         if (sizeIndex <= 2)
                             item.AudioInputType = inputType;
                         else
-                            item.AudioInputType = (int)typeBase + (item.AudioInputType - 12);
+                            item.AudioInputType = (int)typeBase + (item.AudioInputType - (int)AudioInputType.SurroundFrontSmall);
                     }
                 }
             }
@@ -942,8 +942,8 @@ namespace AlriNo
         {
             bool isChanged = false;
             MaxxAudioDeviceType deviceType = AudioPresets.GetSavedPresetsDeviceType(audioInput);
-            int indexModified = AudioPreset.GetLastPreset(deviceType);
-            int index = indexModified;
+            int lastPreset = AudioPreset.GetLastPreset(deviceType);
+            int index = lastPreset;
             switch (deviceType)
             {
                 case MaxxAudioDeviceType.AudioDevice_Headphones:
@@ -959,7 +959,7 @@ namespace AlriNo
                     break;
             }
 
-            if (audioInput != m_AudioInput || indexModified != index)
+            if (audioInput != m_AudioInput || lastPreset != index)
             {
                 isChanged = true;
             }

@@ -139,19 +139,19 @@ namespace AlriNo {
                         DTExternalSpeakers.Visibility = System.Windows.Visibility.Hidden;
                     }
 
-                    bool bIsHeadphoneMedium = JackCommon.IsDeviceType(m_JackDevices, JackSenseDeviceType.DTHeadphone);
-                    bool bIsHeadsetMedium = JackCommon.IsDeviceType(m_JackDevices, JackSenseDeviceType.DTHeadset);
+                    bool bIsHeadphone = JackCommon.IsDeviceType(m_JackDevices, JackSenseDeviceType.DTHeadphone);
+                    bool bIsHeadset = JackCommon.IsDeviceType(m_JackDevices, JackSenseDeviceType.DTHeadset);
 
                     // When only one of headphones and headset is supported, only that radio stays
                     // shown, and the label between them is hidden.
-                    if (!bIsHeadsetMedium && !bIsHeadphoneMedium) {
+                    if (!bIsHeadset && !bIsHeadphone) {
                         HeadphoneHeadset.Visibility = System.Windows.Visibility.Hidden;
                     }
-                    else if (!bIsHeadphoneMedium) {
+                    else if (!bIsHeadphone) {
                         radioHeadphones.Visibility = System.Windows.Visibility.Hidden;
                         lblHeadset.Visibility = System.Windows.Visibility.Hidden;
                     }
-                    else if (!bIsHeadsetMedium) {
+                    else if (!bIsHeadset) {
                         radioHeadset.Visibility = System.Windows.Visibility.Hidden;
                         lblHeadset.Visibility = System.Windows.Visibility.Hidden;
                     }
@@ -166,7 +166,7 @@ namespace AlriNo {
 
         private void FixWindowHeight()
         {
-            int visbilityCount = 0;
+            int hiddenCount = 0;
             
             if(m_DeviceItemHeight == 0 && listDevices.Items.Count > 0)
             {
@@ -184,13 +184,13 @@ namespace AlriNo {
                 if(item.Visibility == System.Windows.Visibility.Hidden)
                 {
                     listDevices.Items.RemoveAt(i);
-                    visbilityCount++;
+                    hiddenCount++;
                 }
             }
 
             // Each removed row gives back one measured item height; e.g. 2 hidden rows at 50 px
             // shrink both the list and the window by 100 px.
-            double allBlank = m_DeviceItemHeight * visbilityCount;
+            double allBlank = m_DeviceItemHeight * hiddenCount;
 
 
             listDevices.Height -= allBlank;
@@ -258,9 +258,9 @@ namespace AlriNo {
                             // Values 40 to 59 select external speaker presets by offset from 40.
                             // When a separate external speaker group is loaded ahead of them in
                             // the same combo box, the index moves past that group.
-                            if ((int)audioInput >= 40 && (int)audioInput <= 59) {
+                            if (audioInput >= AudioInputType.TorritixSpeakers1 && audioInput <= AudioInputType.TorritixSpeakers20) {
                                 setItem = JackCommon.GetListViewItemByName(listDevices, DTExternalSpeakers.Name);
-                                speakerIndex = (int)audioInput - 40;
+                                speakerIndex = audioInput - AudioInputType.TorritixSpeakers1;
                                 if (JackCommon.IsExternalSpeakerType(m_JackDevices) && !JackCommon.IsSupportSurroundDeviceType(m_JackDevices)) {
                                     speakerIndex += AudioPresets.ExternalSpeakerCount;
                                 }
@@ -329,11 +329,11 @@ namespace AlriNo {
                 }
 
                 m_AudioPresets.Load();
-                LoadComboBox(MaxxAudioDeviceType.AudioDevice_Headphones, listHeadphones, 1, true);
+                LoadComboBox(MaxxAudioDeviceType.AudioDevice_Headphones, listHeadphones, AudioPresets.Medium, true);
 
                 if (JackCommon.IsExternalSpeakerType(m_JackDevices) && !JackCommon.IsSupportSurroundDeviceType(m_JackDevices))
                 {
-                    LoadComboBox(MaxxAudioDeviceType.AudioDevice_ExternalSpkrs, listExternalSpeakers, 1, true);
+                    LoadComboBox(MaxxAudioDeviceType.AudioDevice_ExternalSpkrs, listExternalSpeakers, AudioPresets.Medium, true);
                 }
 
                 // The second group is appended to the same combo box. It clears the box only when
@@ -350,10 +350,9 @@ namespace AlriNo {
         private void LoadComboBox(MaxxAudioDeviceType deviceType, ComboBox comboBox, int defaultIndex, bool clearComboBox)
         {
             int savedIndex = m_AudioPresets.LoadComboBox(deviceType, comboBox, clearComboBox);
-            bool isComboBoxEmpty = clearComboBox;
             // Determine whether set selected index of combo box for internal speakers
             if ((deviceType != MaxxAudioDeviceType.AudioDevice_TorritixSpkrs)
-                || isComboBoxEmpty
+                || clearComboBox
                 || RegProperties.AudioLastExternalSpkrsPreset == RegProperties.AudioLastTorritixSpeakersPreset)
             {
                 SetComboBoxSelectedIndex(comboBox, savedIndex);
@@ -561,7 +560,7 @@ namespace AlriNo {
                                     // index minus the leading external speaker entries, plus 40.
                                     // For example, with 3 leading entries, index 5 gives input
                                     // type 42.
-                                    processInputType = (AudioInputType)(40 + listExternalSpeakers.SelectedIndex - AudioPresets.ExternalSpeakerCount);
+                                    processInputType = AudioInputType.TorritixSpeakers1 + listExternalSpeakers.SelectedIndex - AudioPresets.ExternalSpeakerCount;
                                 }
                             }
                             break;
