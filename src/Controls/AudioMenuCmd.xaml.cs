@@ -150,15 +150,15 @@ namespace AlriNo.Controls
                 // SetSurroundValue and GetAPIValue read that value.
                 if (value >= AudioInputType.InternalSpeakers)
                     value = AudioInputType.ExternalSpkrsSmall;
-                var thread = Dispatcher;
-                if (thread.CheckAccess())
+                var dispatcher = Dispatcher;
+                if (dispatcher.CheckAccess())
                 {
                     SetAudioInput(value);
                     LoadImages(value);
                 }
                 else
                 {
-                    thread.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
+                    dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                     {
                         SetAudioInput(value);
                         LoadImages(value);
@@ -387,8 +387,8 @@ namespace AlriNo.Controls
 
         private void SetValue(int value)
         {
-            var thread = Dispatcher;
-            if (thread.CheckAccess())
+            var dispatcher = Dispatcher;
+            if (dispatcher.CheckAccess())
             {
                 // An empty or null frame list, or a value outside the range, clears the meter
                 // image instead of leaving a stale frame.
@@ -411,7 +411,7 @@ namespace AlriNo.Controls
             {
                 // Invoke is synchronous, so a caller on another thread waits until the UI thread
                 // has drawn the frame.
-                thread.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
+                dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                 {
                     SetValue(value);
                 }));
@@ -486,8 +486,8 @@ namespace AlriNo.Controls
         /// </summary>
         private void SetSurroundValue() 
         {
-            var thread = Dispatcher;
-            if (thread.CheckAccess())
+            var dispatcher = Dispatcher;
+            if (dispatcher.CheckAccess())
             {
                 // The label is reset first, so it stays hidden unless the device is surround
                 // speakers and the channel type is one of the three below.
@@ -521,7 +521,7 @@ namespace AlriNo.Controls
             }
             else
             {
-                thread.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
+                dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                 {
                     SetSurroundValue();
                 }));
