@@ -105,11 +105,11 @@ namespace AlriNo.Controls
 
         private void SetEnable(bool enable)
         {
-            Dispatcher portalDispatcher = this.Dispatcher;
+            Dispatcher dispatcher = this.Dispatcher;
             // Images may be switched from a non-UI thread, so the call is re-entered on the
             // control's dispatcher.
-            if (!portalDispatcher.CheckAccess())
-                portalDispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
+            if (!dispatcher.CheckAccess())
+                dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                 {
                     SetEnable(enable);
                 }));
@@ -229,9 +229,9 @@ namespace AlriNo.Controls
 
         private void SetPosByVal(int val)
         {
-            Dispatcher portalDispatcher = this.Dispatcher;
-            if (!portalDispatcher.CheckAccess())
-                portalDispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
+            Dispatcher dispatcher = this.Dispatcher;
+            if (!dispatcher.CheckAccess())
+                dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                 {
                     SetPosByVal(val);
                 }));
@@ -239,8 +239,8 @@ namespace AlriNo.Controls
             {
                 // This treats the value as a percentage, so it matches the 0..100 range.
                 double per = (double)(val) / 100;
-                double aw = getMaxMove();
-                double newPos = aw * per;
+                double maxPos = getMaxMove();
+                double newPos = maxPos * per;
                 SetPos(newPos);
             }
         }

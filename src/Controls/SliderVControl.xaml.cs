@@ -202,15 +202,15 @@ namespace AlriNo.Controls
         private double GetPosByVal(int val)
         {
             double per = (double)(val) / 100;
-            double aw = getMaxMove();
-            return aw * per;
+            double maxPos = getMaxMove();
+            return maxPos * per;
         }
 
         private void SetPosByVal(int val)
         {
-            Dispatcher portalDispatcher = this.Dispatcher;
-            if (!portalDispatcher.CheckAccess())
-                portalDispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
+            Dispatcher dispatcher = this.Dispatcher;
+            if (!dispatcher.CheckAccess())
+                dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                 {
                     SetPosByVal(val);
                 }));
