@@ -198,16 +198,16 @@ namespace AlriNo.Controls
         private void LoadImages()
         {
             string path = "main_";
-            // Loops from 0 to fromid inclusive, so the list holds 72 main frames or 73 pitch-shift
+            // Loops from 0 to lastId inclusive, so the list holds 72 main frames or 73 pitch-shift
             // frames, named with five-digit indexes.
-            int fromid = 71;
+            int lastId = 71;
             if (m_LoadPitchShiftImages)
             {
-                fromid = 72;
+                lastId = 72;
                 path = "pitch_shift\\pitch_shift_";
             }
 
-            for (int x = 0; x <= fromid; x++)
+            for (int x = 0; x <= lastId; x++)
             {
                 Uri uri = new Uri("/AlriNo;component\\Images\\Knob\\" + path + x.ToString("D5") + ".png", UriKind.Relative);
                 m_ImagesList.Add(new BitmapImage(uri));
@@ -305,8 +305,8 @@ namespace AlriNo.Controls
 
                 // Height may be NaN when no height is set; then the comparison is false and the
                 // label stays below.
-                double farEdge = this.Height / 2;
-                if (m_IsTouch && MousCurr.Y > farEdge)
+                double halfHeight = this.Height / 2;
+                if (m_IsTouch && MousCurr.Y > halfHeight)
                 {
                     SetValueBoxLocation(ValueBoxLocation.AboveKnob);
                 }
@@ -379,10 +379,10 @@ namespace AlriNo.Controls
             double x = mouse.X - m_MousStart.X;
             double y = m_MousStart.Y - mouse.Y;
 
-            double a = x + y;
-            double b = a * m_MoveStep;
+            double pixels = x + y;
+            double step = pixels * m_MoveStep;
             
-            return b;
+            return step;
         }
 
         private void SetImageByValue(int value)
