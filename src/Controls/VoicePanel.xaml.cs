@@ -156,8 +156,8 @@ namespace AlriNo.Controls
                     MaxxSense = (MaxxSenseState)APIConnector.ObjectToInt(value);
                     break;
                 case APIValueType.VoiceWFC:
-                    bool skype = APIConnector.ObjectToBool(value);
-                    SetStatusBar(StatusBar.StatusBarType.WorldFacingCamera, skype);
+                    bool worldFacingCamera = APIConnector.ObjectToBool(value);
+                    SetStatusBar(StatusBar.StatusBarType.WorldFacingCamera, worldFacingCamera);
                     break;
             }
         }
@@ -381,9 +381,9 @@ namespace AlriNo.Controls
                 if (listProfiles_IsUserChanged)
                 {
                     //This will just changed profile number on selection
-                    ComboBox test = (ComboBox)sender;
+                    ComboBox comboBox = (ComboBox)sender;
 
-                    APIConnector.SetValueByControlAPI(sender, test.SelectedIndex);
+                    APIConnector.SetValueByControlAPI(sender, comboBox.SelectedIndex);
                 }
 
                 listProfiles_IsUserChanged = true;
