@@ -396,17 +396,17 @@ namespace AlriNo.Controls
                     m_NxActive = APIConnector.ObjectToBool(value);
                     // The tip is shown only while the streaming panel (noise reduction / revive)
                     // is visible.
-                    bool bShowNxMaxxBassTip = m_NxActive && (pnlStreeming.Visibility == Visibility.Visible);
+                    bool bShowNxReduceNoiseReviveTip = m_NxActive && (pnlStreeming.Visibility == Visibility.Visible);
                     // A dimension state of 1 picks the dimension-specific message. InitVals loads
                     // NXDimensionState before NXPower so this value is already set when NXPower
                     // first arrives.
                     if (m_NXDimensionState == 1)
                     {
-                        SetStatusBar(StatusBar.StatusBarType.ReduceNoiseReviveDisableByDimension, bShowNxMaxxBassTip);
+                        SetStatusBar(StatusBar.StatusBarType.ReduceNoiseReviveDisableByDimension, bShowNxReduceNoiseReviveTip);
                     }
                     else
                     {
-                        SetStatusBar(StatusBar.StatusBarType.ReduceNoiseReviveDisableByNx, bShowNxMaxxBassTip);
+                        SetStatusBar(StatusBar.StatusBarType.ReduceNoiseReviveDisableByNx, bShowNxReduceNoiseReviveTip);
                     }
                     break;
                 case APIValueType.NXDimensionState:
