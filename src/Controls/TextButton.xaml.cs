@@ -50,10 +50,9 @@ namespace AlriNo.Controls
         {
             if (Click != null)
             {
-                // MouseButtonEventArgs derives from RoutedEventArgs, so this cast cannot fail, and
+                // MouseButtonEventArgs derives from RoutedEventArgs, so e is passed unchanged, and
                 // handlers receive the mouse arguments themselves.
-                RoutedEventArgs args = (RoutedEventArgs) e;
-                Click(this, args);
+                Click(this, e);
             }
         }
     }
