@@ -16,11 +16,11 @@ namespace AlriNo.Controls
         }
 
         //****************** DEPENDENCY PROPERTIES ******************
-        public static readonly DependencyProperty _Text = DependencyProperty.Register("Text", typeof(string), typeof(TextButton));
+        public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(TextButton));
         public string Text
         {
-            set { SetValue(_Text, value); }
-            get { return (string)GetValue(_Text); }
+            set { SetValue(TextProperty, value); }
+            get { return (string)GetValue(TextProperty); }
         }
 
         //****************** EVENTS ******************
