@@ -50,7 +50,7 @@ namespace AlriNo.Controls
                 var ver = typeof(App).GetTypeInfo().Assembly.GetName().Version;
                 // The version shown is the version of the assembly that holds App, not of this
                 // control.
-                lblVersion.Text = string.Format($"Version {ver.ToString()}");
+                lblVersion.Text = $"Version {ver}";
             }
             catch (Exception e)
             {
