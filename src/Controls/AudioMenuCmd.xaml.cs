@@ -460,7 +460,7 @@ namespace AlriNo.Controls
         {
             // Unknown types and errors return a boxed int 0. Known types return the enum value
             // boxed as its enum type, not as an int.
-            object result = (int)0;
+            object result = 0;
             try
             {
                 switch (type)
