@@ -199,7 +199,6 @@ namespace AlriNo.Controls
             {
                 double left = 0;
                 int cnt = 0;
-                var rnd = new Random();
 
                 // The do-while always creates at least one bar. It stops once the next left edge
                 // reaches pnlEQ.Width or 41 bars exist. At resolution 1 each bar advances 21.9, so
