@@ -400,7 +400,7 @@ namespace AlriNo.Controls
                     // A dimension state of 1 picks the dimension-specific message. InitVals loads
                     // NXDimensionState before NXPower so this value is already set when NXPower
                     // first arrives.
-                    if (m_NXDimensionState == 1)
+                    if (m_NXDimensionState == (int)NxDimensionState.eNxDisabled)
                     {
                         SetStatusBar(StatusBar.StatusBarType.ReduceNoiseReviveDisableByDimension, bShowNxReduceNoiseReviveTip);
                     }
