@@ -136,7 +136,7 @@ namespace AlriNo.Controls
             }
         }
 
-        private void Window_Loaded(object sender, RoutedEventArgs e)
+        private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             try
             {
