@@ -217,9 +217,9 @@ namespace AlriNo.Controls
         {
             try
             {
-                var angle = new RotateTransform(m_MeterSpeechFlowerAngle);
+                var rotation = new RotateTransform(m_MeterSpeechFlowerAngle);
 
-                speechFlower.RenderTransform = angle;
+                speechFlower.RenderTransform = rotation;
 
                 // The angle wraps to 0 at 360, so it stays in the range 0 to 359.
                 m_MeterSpeechFlowerAngle += m_MeterSpeechFlowerAngleStep;

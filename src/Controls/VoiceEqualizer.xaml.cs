@@ -233,8 +233,8 @@ namespace AlriNo.Controls
 
             foreach (EqualizerBar bar in EqualizerBarList)
             {
-                int ret = rnd.Next(0, 100);
-                bar.Value = ret;
+                int value = rnd.Next(0, 100);
+                bar.Value = value;
             }
         }
         //==========================================================================================
