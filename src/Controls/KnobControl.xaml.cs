@@ -281,19 +281,15 @@ namespace AlriNo.Controls
                 // of 50 changes the value by 50. The result is cut toward zero, then clamped to
                 // min..max.
                 int diff = (int)(mouseMove / height * range);
-
-                int startValue = m_StartValue;
-                int min = m_MinValue;
-                int max = m_MaxValue;
                 
-                int newValue = startValue + diff;
-                if (newValue < min)
+                int newValue = m_StartValue + diff;
+                if (newValue < m_MinValue)
                 {
-                    newValue = min;
+                    newValue = m_MinValue;
                 }
-                if (newValue > max)
+                if (newValue > m_MaxValue)
                 {
-                    newValue = max;
+                    newValue = m_MaxValue;
                 }
 
                 // Only the field is set here; ValueChanged comes later from the timer.
