@@ -200,18 +200,16 @@ namespace AlriNo.Controls
             if (newPos > maxPos)
                 newPos = maxPos;
 
-            int min = m_MinValue;
-            int max = m_MaxValue;
-            int deff = max - min;
+            int deff = m_MaxValue - m_MinValue;
             // Position maps linearly onto the value range: with maxPos 200 and range 0..100,
             // position 150 gives 75. Truncation rounds down.
-            int val = (int)(newPos / maxPos * deff) + min;
+            int val = (int)(newPos / maxPos * deff) + m_MinValue;
 
-            if (val < min)
-                val = min;
+            if (val < m_MinValue)
+                val = m_MinValue;
 
-            if (val > max)
-                val = max;
+            if (val > m_MaxValue)
+                val = m_MaxValue;
 
             m_Value = val;
 

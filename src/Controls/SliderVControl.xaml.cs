@@ -174,17 +174,15 @@ namespace AlriNo.Controls
             if (newPos > maxPos)
                 newPos = maxPos;
 
-            int min = m_MinValue;
-            int max = m_MaxValue;
-            int deff = max - min;
+            int deff = m_MaxValue - m_MinValue;
             // With maxPos 200 and range 0..100, position 50 gives 25.
-            int val = (int)(newPos / maxPos * deff) + min;
+            int val = (int)(newPos / maxPos * deff) + m_MinValue;
 
-            if (val < min)
-                val = min;
+            if (val < m_MinValue)
+                val = m_MinValue;
 
-            if (val > max)
-                val = max;
+            if (val > m_MaxValue)
+                val = m_MaxValue;
 
             m_Value = val;
 
