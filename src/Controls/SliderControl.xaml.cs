@@ -105,11 +105,11 @@ namespace AlriNo.Controls
 
         private void SetEnable(bool enable)
         {
-            Dispatcher portalDispatcher = this.Dispatcher;
+            Dispatcher dispatcher = this.Dispatcher;
             // Images may be switched from a non-UI thread, so the call is re-entered on the
             // control's dispatcher.
-            if (!portalDispatcher.CheckAccess())
-                portalDispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
+            if (!dispatcher.CheckAccess())
+                dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                 {
                     SetEnable(enable);
                 }));
@@ -200,18 +200,16 @@ namespace AlriNo.Controls
             if (newPos > maxPos)
                 newPos = maxPos;
 
-            int min = m_MinValue;
-            int max = m_MaxValue;
-            int deff = max - min;
+            int deff = m_MaxValue - m_MinValue;
             // Position maps linearly onto the value range: with maxPos 200 and range 0..100,
             // position 150 gives 75. Truncation rounds down.
-            int val = (int)(newPos / maxPos * deff) + min;
+            int val = (int)(newPos / maxPos * deff) + m_MinValue;
 
-            if (val < min)
-                val = min;
+            if (val < m_MinValue)
+                val = m_MinValue;
 
-            if (val > max)
-                val = max;
+            if (val > m_MaxValue)
+                val = m_MaxValue;
 
             m_Value = val;
 
@@ -229,9 +227,9 @@ namespace AlriNo.Controls
 
         private void SetPosByVal(int val)
         {
-            Dispatcher portalDispatcher = this.Dispatcher;
-            if (!portalDispatcher.CheckAccess())
-                portalDispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
+            Dispatcher dispatcher = this.Dispatcher;
+            if (!dispatcher.CheckAccess())
+                dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                 {
                     SetPosByVal(val);
                 }));
@@ -239,8 +237,8 @@ namespace AlriNo.Controls
             {
                 // This treats the value as a percentage, so it matches the 0..100 range.
                 double per = (double)(val) / 100;
-                double aw = getMaxMove();
-                double newPos = aw * per;
+                double maxPos = getMaxMove();
+                double newPos = maxPos * per;
                 SetPos(newPos);
             }
         }

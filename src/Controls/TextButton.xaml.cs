@@ -16,11 +16,11 @@ namespace AlriNo.Controls
         }
 
         //****************** DEPENDENCY PROPERTIES ******************
-        public static readonly DependencyProperty _Text = DependencyProperty.Register("Text", typeof(string), typeof(TextButton));
+        public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(TextButton));
         public string Text
         {
-            set { SetValue(_Text, value); }
-            get { return (string)GetValue(_Text); }
+            set { SetValue(TextProperty, value); }
+            get { return (string)GetValue(TextProperty); }
         }
 
         //****************** EVENTS ******************
@@ -50,10 +50,9 @@ namespace AlriNo.Controls
         {
             if (Click != null)
             {
-                // MouseButtonEventArgs derives from RoutedEventArgs, so this cast cannot fail, and
+                // MouseButtonEventArgs derives from RoutedEventArgs, so e is passed unchanged, and
                 // handlers receive the mouse arguments themselves.
-                RoutedEventArgs args = (RoutedEventArgs) e;
-                Click(this, args);
+                Click(this, e);
             }
         }
     }
