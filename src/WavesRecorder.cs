@@ -257,12 +257,12 @@ namespace AlriNo
                         // The buffer layout is an int count followed by count RecordFile structs
                         // packed back to back, so entry 2 starts at 4 + 2 * size.
                         int count = (int)Marshal.PtrToStructure(ptrDataOut, typeof(int));
-                        int idxSize = Marshal.SizeOf(new AlriNo.MediaRecorder.RecordFile());
+                        int recordSize = Marshal.SizeOf(new AlriNo.MediaRecorder.RecordFile());
                         recordFiles.Count = count;
                         recordFiles.Buffer = new AlriNo.MediaRecorder.RecordFile[count];
                         for (int i = 0; i < count; i++)
                         {
-                            int offset = sizeof(int) + idxSize*i;
+                            int offset = sizeof(int) + recordSize*i;
                             IntPtr ptr = new IntPtr(ptrDataOut.ToInt64() + offset);
                             recordFiles.Buffer[i] = (AlriNo.MediaRecorder.RecordFile)Marshal.PtrToStructure(ptr, typeof(AlriNo.MediaRecorder.RecordFile));
                         }
