@@ -120,15 +120,15 @@ namespace AlriNo.Controls
             {
                 if (m_IsRecording && values.Length >= 2)
                 {
-                    float leftValue = values[0];
-                    float rightValue = values[1];
+                    float level = values[0];
+                    float time = values[1];
 
                     // The buffer is kept as a sliding window of at most 200 samples, oldest
                     // removed first.
                     if (m_DataBuffer.Count >= m_DataBufferMaxLength)
                         m_DataBuffer.RemoveAt(0);
 
-                    m_DataBuffer.Add(new Point(rightValue, leftValue));
+                    m_DataBuffer.Add(new Point(time, level));
 
                     PrintWave();
                 }
