@@ -272,10 +272,10 @@ namespace AlriNo.Controls
             {
                 m_ImagesList.Clear();
                 string namePreffix = @"recording\recording_";
-                const int imagesCount = 49;
+                const int lastImageIndex = 49;
                 // The bound is inclusive, so 50 frames are loaded, numbered 0 to 49. Their file
                 // names are padded to five digits, such as 00007.
-                for (int i = 0; i <= imagesCount; i++)
+                for (int i = 0; i <= lastImageIndex; i++)
                 {
                     Uri loc = new Uri(@"/AlriNo;component\Images\Menu\" + namePreffix + i.ToString("D5") + ".png", UriKind.Relative);
                     m_ImagesList.Add(new BitmapImage(loc));
