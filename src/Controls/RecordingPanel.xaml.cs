@@ -290,10 +290,10 @@ namespace AlriNo.Controls
                              {
                                  RecordFile recordFile = recordFiles.Value.Buffer[id];
                                  string filePath = GetFilePath(recordFile);
-                                 RecordingListItem list = GetRecordFromFile(recordFile, id);
-                                 if (list != null)
+                                 RecordingListItem item = GetRecordFromFile(recordFile, id);
+                                 if (item != null)
                                  {
-                                     listItems.Add(list);
+                                     listItems.Add(item);
                                  }
                              }
 
@@ -348,7 +348,7 @@ namespace AlriNo.Controls
 
          private RecordingListItem GetRecordFromFile(RecordFile recordFile, int id)
          {
-             RecordingListItem prItem = null;
+             RecordingListItem item = null;
              try
              {
                  FileInfo info = new FileInfo(GetFilePath(recordFile));
@@ -377,16 +377,16 @@ namespace AlriNo.Controls
                      record.FilePath = info.FullName;
                      record.RecordFile = recordFile;
 
-                     prItem = new RecordingListItem(record);
+                     item = new RecordingListItem(record);
 
-                     prItem.Resolution = m_Resolution;
+                     item.Resolution = m_Resolution;
                  }
              }
              catch (Exception ex)
              {
                  AppHelper.ErrorHandler(ex);
              }
-             return prItem;
+             return item;
          }
 
          private string GetFileExtension()
