@@ -41,9 +41,9 @@ namespace ToastNotifications
                 var toast = content.GetElementsByTagName("toast");
                 if (texts.Length > 0)
                 {
-                    var toasti = (XmlElement)toast[0];
-                    toasti.SetAttribute("launch", "app-defined-string");
-                    var actions = (XmlElement)toasti.AppendChild(content.CreateElement("actions"));
+                    var toastElement = (XmlElement)toast[0];
+                    toastElement.SetAttribute("launch", "app-defined-string");
+                    var actions = (XmlElement)toastElement.AppendChild(content.CreateElement("actions"));
                     var action = (XmlElement)actions.AppendChild(content.CreateElement("action"));
                     action.SetAttribute("activationType", "background");
                     action.SetAttribute("content", Button_Text);
@@ -51,14 +51,14 @@ namespace ToastNotifications
                 }
             }
 
-            var toast_ = new ToastNotification(content);
-            toast_.Activated += ToastActivated;
-            toast_.Dismissed += ToastDismissed;
-            toast_.Failed += ToastFailed;
+            var notification = new ToastNotification(content);
+            notification.Activated += ToastActivated;
+            notification.Dismissed += ToastDismissed;
+            notification.Failed += ToastFailed;
             // An empty AppID uses the notifier for the calling process. Otherwise the given
             // identifier is used.
-            if (string.IsNullOrEmpty(AppID)) ToastNotificationManager.CreateToastNotifier().Show(toast_);
-            else ToastNotificationManager.CreateToastNotifier(AppID).Show(toast_);
+            if (string.IsNullOrEmpty(AppID)) ToastNotificationManager.CreateToastNotifier().Show(notification);
+            else ToastNotificationManager.CreateToastNotifier(AppID).Show(notification);
         }
         private void ToastActivated(ToastNotification sender, object e)
         {
