@@ -70,7 +70,7 @@ namespace AlriNo
             {
                 // The network request and the possible five-second wait in ShowUserNotification
                 // run here, off the calling thread.
-                Thread tr = new Thread(() =>
+                Thread thread = new Thread(() =>
                 {
                     UserNotificationRoot? unRootNullable = GetRequestUserNotification();
                     if (unRootNullable != null)
@@ -88,7 +88,7 @@ namespace AlriNo
                         }
                     }
                 });
-                tr.Start();
+                thread.Start();
             }
             catch (Exception exc)
             {
