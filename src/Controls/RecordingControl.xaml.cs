@@ -213,7 +213,7 @@ namespace AlriNo.Controls
             // Stopping can take a second or two, so it runs off the UI thread and a new recording
             // can be requested at once. That new request may fail while this thread is still
             // stopping, and the user then has to try again.
-            Thread Thread = new Thread(new ThreadStart(delegate ()
+            Thread thread = new Thread(new ThreadStart(delegate ()
             {
                 try
                 {
@@ -226,7 +226,7 @@ namespace AlriNo.Controls
                     
             }));
 
-            Thread.Start();
+            thread.Start();
         }
 
         public bool StopRecord()
@@ -353,7 +353,7 @@ namespace AlriNo.Controls
         {
             // The export runs on its own thread. The completion event is raised on that thread
             // whether the export succeeded or threw.
-            Thread Thread = new Thread(new ThreadStart(delegate ()
+            Thread thread = new Thread(new ThreadStart(delegate ()
             {
                 try
                 {
@@ -370,7 +370,7 @@ namespace AlriNo.Controls
                 }
             }));
 
-            Thread.Start();
+            thread.Start();
         }
 
         public bool ExportFile(RecordFile Record, string ToFile)
@@ -540,7 +540,7 @@ namespace AlriNo.Controls
                                 // PreviewStatus value is 2. Any other value shows the current
                                 // playback file name instead. Nothing is shown while a recording
                                 // is running.
-                                if ((int)APIConnector.GetValue(APIValueType.PreviewStatus) == 2)
+                                if ((PreviewStatusType)(int)APIConnector.GetValue(APIValueType.PreviewStatus) == PreviewStatusType.NoCamera)
                                     sText = m_StatusTexts[StatusText.NoCamera];
                                 else
                                     SetPlaybackStatusText(m_MediaRecorder.PlayerFile);
