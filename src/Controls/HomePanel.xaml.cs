@@ -221,8 +221,7 @@ namespace AlriNo.Controls
                     BrowserNavigate(source);
 
                     //save the cache
-                    string path = m_CacheDashboard;
-                    content.SaveAsMHT(path);
+                    content.SaveAsMHT(m_CacheDashboard);
                 }
             }
             catch (Exception ex)
@@ -284,8 +283,7 @@ namespace AlriNo.Controls
             {
                 // The value comes back as a double. Zero shows the Waves NX section; any other
                 // value shows the dimension section.
-                object val = APIConnector.GetValue(APIValueType.NXDimensionState);
-                if ((int)(double) val == 0)
+                if ((int)APIConnector.GetValue(APIValueType.NXDimensionState) == 0)
                 {
                     spDimension.Visibility = Visibility.Collapsed;
                     spWavesNX.Visibility = Visibility.Visible;
