@@ -495,10 +495,9 @@ namespace AlriNo
             if (ToPosition >= PlayerDuration)
                 ToPosition = 0;
 
-            string DestFile = SourceFile;
             AlriNo.MediaRecorder.ExportFile exportFile = new MediaRecorder.ExportFile()
             {
-                SourceFile = DestFile,
+                SourceFile = SourceFile,
                 DestFile = ToFile,
                 StartPostion = FromPosition,
                 EndPostion = ToPosition,
