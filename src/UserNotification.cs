@@ -109,10 +109,7 @@ namespace AlriNo
                 // empty. In each case null is returned.
                 if (!string.IsNullOrEmpty(sUserNotificationJson))
                 {
-                    int notificationNewVersion = RegProperties.UserNotificationVersion;
-
-                    var vUserNotification = new JavaScriptSerializer().Deserialize<UserNotification.UserNotificationRoot>(sUserNotificationJson);
-                    unRoot = vUserNotification;
+                    unRoot = new JavaScriptSerializer().Deserialize<UserNotification.UserNotificationRoot>(sUserNotificationJson);
                 }
             }
             catch (Exception exc)
