@@ -470,7 +470,7 @@ namespace AlriNo.Controls
 
                  // Recording mode is switched on before starting and reverted if StartRecord
                  // reports failure. An exception in StartRecord leaves the mode at 1.
-                 APIConnector.SetValue(APIValueType.RecordingMode,(double)1);
+                 APIConnector.SetValue(APIValueType.RecordingMode, 1);
 
                  if (!recordingControl.StartRecord(filePath, id))
                      APIConnector.SetValue(APIValueType.RecordingMode, 0);
@@ -814,7 +814,7 @@ namespace AlriNo.Controls
                      case RecorderStatusType.RecorderStopped:
                          {
                              recordingList.Enable = true;
-                             APIConnector.SetValue(APIValueType.RecordingMode, (double)0);
+                             APIConnector.SetValue(APIValueType.RecordingMode, 0);
                              RecordingDisable(false);
                          } break;
                      case RecorderStatusType.RecorderStarted:
