@@ -181,7 +181,7 @@ namespace AlriNo.Controls
                 if (width > 0)
                 {
                     var rate = this.sliderLeft.Margin.Left / width;
-                    result = (double)(this.m_MediaDuration * rate);
+                    result = this.m_MediaDuration * rate;
                 }
 
                 return (long)result;
@@ -212,7 +212,7 @@ namespace AlriNo.Controls
                 if (width > 0)
                 {
                     var rate = this.sliderRight.Margin.Right / width;
-                    result = (double)(this.m_MediaDuration - (this.m_MediaDuration * rate));
+                    result = this.m_MediaDuration - (this.m_MediaDuration * rate);
                 }
                 
                 // A zero end is reported as 1 so the range never ends at zero.
