@@ -800,10 +800,10 @@ namespace AlriNo.Controls
         {
             var panelWidth = this.SlidersCanvas.Width;
 
-            double check = panelWidth - (this.sliderLeft.Width) - (this.sliderRight.Margin.Right + this.sliderRight.Width);
+            double maxLeft = panelWidth - (this.sliderLeft.Width) - (this.sliderRight.Margin.Right + this.sliderRight.Width);
             newLeft = (newLeft < 0) ? (0) : (newLeft);
-            newLeft = (newLeft > check) ? (check) : (newLeft);
-            if ((newLeft >= 0) && (newLeft <= check))
+            newLeft = (newLeft > maxLeft) ? (maxLeft) : (newLeft);
+            if ((newLeft >= 0) && (newLeft <= maxLeft))
             {
                 sliderLeft.Margin = new Thickness(newLeft, 0, 0, 0);
                 sliderLeftCover.Width = newLeft;
@@ -817,10 +817,10 @@ namespace AlriNo.Controls
         {
             newRight = (newRight < 0) ? (0) : (newRight);
 
-            double check = this.SlidersCanvas.Width - (this.sliderRight.Width) - (this.sliderLeft.Margin.Left + this.sliderLeft.Width);
+            double maxRight = this.SlidersCanvas.Width - (this.sliderRight.Width) - (this.sliderLeft.Margin.Left + this.sliderLeft.Width);
             newRight = (newRight < 0) ? (0) : (newRight);
-            newRight = (newRight > check) ? (check) : (newRight);
-            if ((newRight >= 0) && (newRight <= check))
+            newRight = (newRight > maxRight) ? (maxRight) : (newRight);
+            if ((newRight >= 0) && (newRight <= maxRight))
             {
                 sliderRight.Margin = new Thickness(0, 0, newRight, 0);
                 sliderRightCover.Width = newRight;
