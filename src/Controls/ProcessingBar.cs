@@ -80,7 +80,7 @@ namespace AlriNo.Controls
         {
             m_ImagesList.Clear();
 
-            string fileFormat = "master_";
+            string namePrefix = "master_";
             // The frames are numbered 0 through 119, with five-digit zero padding in the file
             // names, such as master_00007.png.
             int max = 119;
@@ -88,7 +88,7 @@ namespace AlriNo.Controls
             //For Each Image In Specific Directory
             for (int i = 0; i <= max; i++)
             {
-                string fileName = fileFormat + i.ToString("D5");
+                string fileName = namePrefix + i.ToString("D5");
 
                 var newUri = new Uri(@"/AlriNo;component\Images\Processing\" +
                 fileName + ".png", UriKind.Relative);
