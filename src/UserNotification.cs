@@ -241,14 +241,14 @@ namespace AlriNo
         private static char[] GetCharArray(string text, int length)
         {
             Byte[] bytes = System.Text.Encoding.Default.GetBytes(text);
-            char[] tcs = System.Text.Encoding.ASCII.GetChars(bytes);
+            char[] textChars = System.Text.Encoding.ASCII.GetChars(bytes);
 
-            int textLength = tcs.Length;
+            int textLength = textChars.Length;
 
-            char[] t = new char[length];
-            if (t.Length < textLength) textLength = t.Length;
-            Array.Copy(tcs, t, textLength);
-            return t;
+            char[] chars = new char[length];
+            if (chars.Length < textLength) textLength = chars.Length;
+            Array.Copy(textChars, chars, textLength);
+            return chars;
         }
     }
 }
