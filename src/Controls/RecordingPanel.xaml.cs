@@ -243,10 +243,8 @@ namespace AlriNo.Controls
         {
             listFormat.IsDropDownOpen = false;
             listFormat.Items.Clear();
-            int id = 0;
             foreach (KeyValuePair<RecordItem.recordType, string> f in m_FileExtension)
             {
-                id++;
                 listFormat.Items.Add(new RecordExtension(f.Value, f.Key));
             }
             // The second format is selected by default. Dictionary enumeration order decides which
