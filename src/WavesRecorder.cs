@@ -376,8 +376,7 @@ namespace AlriNo
         {
             get
             {
-                double dCurPosition = APIConnector.GetValue(APIValueType.PlayerPosition);
-                return (long)dCurPosition;
+                return (long)APIConnector.GetValue(APIValueType.PlayerPosition);
             }
 
             set
