@@ -70,7 +70,7 @@ namespace AlriNo
             {
                 // The network request and the possible five-second wait in ShowUserNotification
                 // run here, off the calling thread.
-                Thread tr = new Thread(() =>
+                Thread thread = new Thread(() =>
                 {
                     UserNotificationRoot? unRootNullable = GetRequestUserNotification();
                     if (unRootNullable != null)
@@ -88,7 +88,7 @@ namespace AlriNo
                         }
                     }
                 });
-                tr.Start();
+                thread.Start();
             }
             catch (Exception exc)
             {
@@ -109,10 +109,7 @@ namespace AlriNo
                 // empty. In each case null is returned.
                 if (!string.IsNullOrEmpty(sUserNotificationJson))
                 {
-                    int notificationNewVersion = RegProperties.UserNotificationVersion;
-
-                    var vUserNotification = new JavaScriptSerializer().Deserialize<UserNotification.UserNotificationRoot>(sUserNotificationJson);
-                    unRoot = vUserNotification;
+                    unRoot = new JavaScriptSerializer().Deserialize<UserNotification.UserNotificationRoot>(sUserNotificationJson);
                 }
             }
             catch (Exception exc)
@@ -244,14 +241,14 @@ namespace AlriNo
         private static char[] GetCharArray(string text, int length)
         {
             Byte[] bytes = System.Text.Encoding.Default.GetBytes(text);
-            char[] tcs = System.Text.Encoding.ASCII.GetChars(bytes);
+            char[] textChars = System.Text.Encoding.ASCII.GetChars(bytes);
 
-            int textLength = tcs.Length;
+            int textLength = textChars.Length;
 
-            char[] t = new char[length];
-            if (t.Length < textLength) textLength = t.Length;
-            Array.Copy(tcs, t, textLength);
-            return t;
+            char[] chars = new char[length];
+            if (chars.Length < textLength) textLength = chars.Length;
+            Array.Copy(textChars, chars, textLength);
+            return chars;
         }
     }
 }

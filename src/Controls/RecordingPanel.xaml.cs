@@ -243,10 +243,8 @@ namespace AlriNo.Controls
         {
             listFormat.IsDropDownOpen = false;
             listFormat.Items.Clear();
-            int id = 0;
             foreach (KeyValuePair<RecordItem.recordType, string> f in m_FileExtension)
             {
-                id++;
                 listFormat.Items.Add(new RecordExtension(f.Value, f.Key));
             }
             // The second format is selected by default. Dictionary enumeration order decides which
@@ -290,10 +288,10 @@ namespace AlriNo.Controls
                              {
                                  RecordFile recordFile = recordFiles.Value.Buffer[id];
                                  string filePath = GetFilePath(recordFile);
-                                 RecordingListItem list = GetRecordFromFile(recordFile, id);
-                                 if (list != null)
+                                 RecordingListItem item = GetRecordFromFile(recordFile, id);
+                                 if (item != null)
                                  {
-                                     listItems.Add(list);
+                                     listItems.Add(item);
                                  }
                              }
 
@@ -348,7 +346,7 @@ namespace AlriNo.Controls
 
          private RecordingListItem GetRecordFromFile(RecordFile recordFile, int id)
          {
-             RecordingListItem prItem = null;
+             RecordingListItem item = null;
              try
              {
                  FileInfo info = new FileInfo(GetFilePath(recordFile));
@@ -377,16 +375,16 @@ namespace AlriNo.Controls
                      record.FilePath = info.FullName;
                      record.RecordFile = recordFile;
 
-                     prItem = new RecordingListItem(record);
+                     item = new RecordingListItem(record);
 
-                     prItem.Resolution = m_Resolution;
+                     item.Resolution = m_Resolution;
                  }
              }
              catch (Exception ex)
              {
                  AppHelper.ErrorHandler(ex);
              }
-             return prItem;
+             return item;
          }
 
          private string GetFileExtension()
@@ -470,7 +468,7 @@ namespace AlriNo.Controls
 
                  // Recording mode is switched on before starting and reverted if StartRecord
                  // reports failure. An exception in StartRecord leaves the mode at 1.
-                 APIConnector.SetValue(APIValueType.RecordingMode,(double)1);
+                 APIConnector.SetValue(APIValueType.RecordingMode, 1);
 
                  if (!recordingControl.StartRecord(filePath, id))
                      APIConnector.SetValue(APIValueType.RecordingMode, 0);
@@ -814,7 +812,7 @@ namespace AlriNo.Controls
                      case RecorderStatusType.RecorderStopped:
                          {
                              recordingList.Enable = true;
-                             APIConnector.SetValue(APIValueType.RecordingMode, (double)0);
+                             APIConnector.SetValue(APIValueType.RecordingMode, 0);
                              RecordingDisable(false);
                          } break;
                      case RecorderStatusType.RecorderStarted:
